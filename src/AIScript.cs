@@ -389,7 +389,7 @@ public class AIScript : MonoBehaviour
 		float steerInput = Mathf.Clamp(delta_control.x, -1f, 1f);
 		float motorInput = Mathf.Clamp(delta_control.y, 0f, 1f);
 		float brakeInput = -1f * Mathf.Clamp(delta_control.y, -1f, 0f);
-		float handbrakeInput = Mathf.Clamp(Input.GetAxis("Jump"), 0f, 1f);
+		float handbrakeInput = 0f;
 		float forwardSpeed = Vector3.Dot(GetComponent<Rigidbody>().velocity, transform.forward);
 		float sidewaysSpeed = Vector3.Dot(GetComponent<Rigidbody>().velocity, transform.right);
 		float angularSpeed = GetComponent<Rigidbody>().angularVelocity.magnitude;

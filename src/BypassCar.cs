@@ -463,7 +463,7 @@ public class BypassCar : Task
 				   {
 				    // The side may only change while the car is more than sqrt(40), about 6.3 m,
 				    // from the current steer point. Closer than that, the old offset is kept.
-				    if ((ai.transform.position - enemy_bypassing.enemy_gameobject.transform.position + Vector3.up + delta_distance_bypassing).sqrMagnitude > min_distance_to_switch_side_sqr) // because if we're too close to enemy, we cannot swith side
+				    if ((ai.transform.position - (enemy_bypassing.enemy_gameobject.transform.position + Vector3.up + delta_distance_bypassing)).sqrMagnitude > min_distance_to_switch_side_sqr) // because if we're too close to enemy, we cannot swith side
 					{
 				      delta_distance_bypassing = possible_steer_point;
 			          chosen_side = possible_chosen_side;

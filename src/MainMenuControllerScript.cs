@@ -525,14 +525,14 @@ public class MainMenuControllerScript : MonoBehaviour
             });
         } else {
             AndroidGoogleAnalytics.instance.SendEvent(
-                "LoadLevel", "MainMenu - Quick Race", menu_championship_tracks [championship_data.current_race_track].scene_name, race_count);
+                "LoadLevel", "MainMenu - Quick Race", menu_quick_race_tracks [championship_data.current_race_track].scene_name, race_count);
             UnityEngine.Cloud.Analytics.UnityAnalytics.CustomEvent("LoadLevel", new System.Collections.Generic.Dictionary<string, object>() {
                 {"mode", "Quick Race"},
-                {"track", menu_championship_tracks [championship_data.current_race_track].scene_name}
+                {"track", menu_quick_race_tracks [championship_data.current_race_track].scene_name}
             });
         }
 
-        Application.LoadLevel (menu_championship_tracks [championship_data.current_race_track].scene_name);
+        Application.LoadLevel ((championship_data.championship_mode ? menu_championship_tracks : menu_quick_race_tracks) [championship_data.current_race_track].scene_name);
     }
 
 

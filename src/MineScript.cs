@@ -384,6 +384,6 @@ public class MineScript : MonoBehaviour {
 			}
 		}
 		Instantiate(explosion_prefab, transform.position, Quaternion.Euler(0.0f, 0.0f, 0.0f));
-		DecalsScript.decal_script.DrawDecal(new Ray(explosion_point, Vector3.down));
+		decal_script.DrawDecal(explosion_point, Vector3.down);
 	}
 }

@@ -321,7 +321,7 @@ public class RocketScript : MonoBehaviour {
 
 		// The decal ray starts half a unit off the surface along the normal and points back into
 		// it.
-		DecalsScript.decal_script.DrawDecal(new Ray(collision.contacts[0].point + collision.contacts[0].normal * 0.5f, -collision.contacts[0].normal));
+		m_script.GetComponent<DecalSystemScript>().DrawDecal(collision.contacts[0].point + collision.contacts[0].normal * 0.5f, -collision.contacts[0].normal);
 
 		smoke.transform.parent = null;
 		smoke.GetComponent<ParticleSystem>().enableEmission = false;

@@ -429,7 +429,7 @@ public class TrackSelectMenuScript : MonoBehaviour
         }
         else
         {
-            MainMenuControllerScript.championship_data.Active_armor_upgrades = 0;
+            MainMenuControllerScript.championship_data.Front_equipment_slot = string.Empty;
         }
     }
 
@@ -477,7 +477,7 @@ public class TrackSelectMenuScript : MonoBehaviour
         }
         else
         {
-            MainMenuControllerScript.championship_data.Active_armor_upgrades = 0;
+            MainMenuControllerScript.championship_data.Back_equipment_slot = string.Empty;
         }
     }
 

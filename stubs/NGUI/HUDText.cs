@@ -1,0 +1,33 @@
+// Small working replacement for the NGUI HUD Text add-on: HUDText, UIFollowTarget and the example's ChatManager.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class HUDText : MonoBehaviour { }
+
+// Keeps the object over its target: the target's viewport point in the game camera, placed through the UI camera.
+public class UIFollowTarget : MonoBehaviour
+{
+	public Transform target;
+	Camera gameCamera, uiCamera;
+
+	void Start()
+	{
+		gameCamera = NGUITools.FindCameraForLayer(target.gameObject.layer);
+		uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
+	}
+
+	void Update()
+	{
+		if (gameCamera != null && uiCamera != null) transform.position = uiCamera.ViewportToWorldPoint(gameCamera.WorldToViewportPoint(target.position));
+	}
+}
+
+// The chat example's manager: the last one to wake is the instance; participants register with it.
+public class ChatManager : MonoBehaviour
+{
+	public static ChatManager instance;
+	public List<MonoBehaviour> participants = new List<MonoBehaviour>();
+
+	void Awake() { instance = this; }
+	public void AddParticipant(MonoBehaviour participant) { participants.Add(participant); }
+}

@@ -1,0 +1,251 @@
+// Plain stand-in for the Unity engine: colliders as world axis-aligned boxes, rigidbodies, casts and contact messages.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+
+    public struct LayerMask
+    {
+        public int value;
+        public static implicit operator int(LayerMask m) { return m.value; }
+        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+
+        // The rigidbody on this object or the nearest parent.
+        public Rigidbody attachedRigidbody
+        {
+            get { for (var t = transform; t != null; t = t.parent) { var r = t.gameObject.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
+        }
+        public Bounds bounds { get { Box(out var min, out var max); return new Bounds((min + max) * 0.5f, max - min); } }
+
+        // The shape's local box (center, size) before the transform; a unit box unless the shape says otherwise.
+        internal virtual void Local(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.one; }
+
+        // World axis-aligned box around the local box scaled by lossyScale and turned by the rotation.
+        internal void Box(out Vector3 min, out Vector3 max)
+        {
+            Local(out var c, out var s);
+            var t = transform; var q = t.rotation;
+            Vector3 e = Vector3.Scale(s * 0.5f, t.lossyScale), p = t.TransformPoint(c);
+            Vector3 a = q * new Vector3(e.x, 0, 0), b = q * new Vector3(0, e.y, 0), d = q * new Vector3(0, 0, e.z);
+            var w = new Vector3(Mathf.Abs(a.x) + Mathf.Abs(b.x) + Mathf.Abs(d.x), Mathf.Abs(a.y) + Mathf.Abs(b.y) + Mathf.Abs(d.y), Mathf.Abs(a.z) + Mathf.Abs(b.z) + Mathf.Abs(d.z));
+            min = p - w; max = p + w;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+        internal override void Local(out Vector3 c, out Vector3 s) { c = center; s = size; }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override void Local(out Vector3 c, out Vector3 s) { c = center; s = Vector3.one * (2f * radius); }
+    }
+
+    // Its box is the mesh's vertex bounds (a unit box without a mesh).
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh;
+        internal override void Local(out Vector3 c, out Vector3 s)
+        {
+            if (sharedMesh == null || sharedMesh.vertices.Length == 0) { base.Local(out c, out s); return; }
+            Vector3 min = sharedMesh.vertices[0], max = min;
+            foreach (var v in sharedMesh.vertices)
+            {
+                min = new Vector3(Mathf.Min(min.x, v.x), Mathf.Min(min.y, v.y), Mathf.Min(min.z, v.z));
+                max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
+            }
+            c = (min + max) * 0.5f; s = max - min;
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity, centerOfMass;
+        public float mass = 1f, drag, angularDrag = 0.05f;
+        public bool isKinematic, useGravity = true;
+        // Pending per step: acceleration and instant velocity change, linear and angular.
+        Vector3 acc, dv, angAcc, angDv;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { Add(ref acc, ref dv, force, mode); }
+        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
+        // Also spins the body about its center of mass (inertia taken as the mass).
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(force, mode);
+            Add(ref angAcc, ref angDv, Vector3.Cross(position - transform.TransformPoint(centerOfMass), force), mode);
+        }
+        void Add(ref Vector3 a, ref Vector3 d, Vector3 f, ForceMode mode)
+        {
+            if (mode == ForceMode.Force || mode == ForceMode.Impulse) f = f / mass;
+            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) a += f; else d += f;
+        }
+
+        internal void Step(float dt)
+        {
+            if (!isKinematic)
+            {
+                velocity = (velocity + (acc + (useGravity ? Physics.gravity : Vector3.zero)) * dt + dv) * Mathf.Clamp01(1f - drag * dt);
+                angularVelocity = (angularVelocity + angAcc * dt + angDv) * Mathf.Clamp01(1f - angularDrag * dt);
+                transform.position += velocity * dt;
+                float deg = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
+                if (deg > 0f) transform.rotation = Quaternion.AngleAxis(deg, angularVelocity) * transform.rotation;
+            }
+            acc = dv = angAcc = angDv = Vector3.zero;
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider;
+        public Transform transform { get { return collider.transform; } }
+        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+    }
+
+    public struct ContactPoint { public Vector3 point, normal; }
+
+    // What the other side of a contact looks like to the receiver.
+    public class Collision
+    {
+        public Collider collider { get; internal set; }
+        public Rigidbody rigidbody { get; internal set; }
+        public Vector3 relativeVelocity { get; internal set; }
+        public ContactPoint[] contacts { get; internal set; }
+        public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
+        public Transform transform { get { return gameObject.transform; } }
+    }
+
+    public static class Physics
+    {
+        public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, direction, distance, layerMask, out _); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, direction, distance, layerMask, out hitInfo); }
+        public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(ray.origin, ray.direction, distance, layerMask, out _); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(ray.origin, ray.direction, distance, layerMask, out hitInfo); }
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) { return Cast(start, end - start, (end - start).magnitude, layerMask, out _); }
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) { return Cast(start, end - start, (end - start).magnitude, layerMask, out hitInfo); }
+
+        // Any collider touching the capsule (each box grown by the radius, so its corners reach a little too far).
+        public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layermask = DefaultRaycastLayers)
+        {
+            var r = Vector3.one * radius;
+            foreach (var c in Colliders(layermask))
+            {
+                c.Box(out var min, out var max);
+                if (Slab(start, end - start, min - r, max + r, out float t0, out float t1, out _) && t1 >= 0f && t0 <= 1f) return true;
+            }
+            return false;
+        }
+
+        // Nearest hit of a ray; a ray that starts inside a collider does not hit it.
+        static bool Cast(Vector3 origin, Vector3 direction, float distance, int mask, out RaycastHit hit)
+        {
+            hit = default(RaycastHit);
+            var d = direction.normalized;
+            if (d == Vector3.zero) return false;
+            foreach (var c in Colliders(mask))
+            {
+                c.Box(out var min, out var max);
+                if (!Slab(origin, d, min, max, out float t0, out _, out int ax) || t0 < 0f || t0 > distance) continue;
+                distance = t0;
+                var n = Vector3.zero;
+                if (ax == 0) n.x = -Mathf.Sign(d.x); else if (ax == 1) n.y = -Mathf.Sign(d.y); else n.z = -Mathf.Sign(d.z);
+                hit = new RaycastHit { point = origin + d * t0, normal = n, distance = t0, collider = c };
+            }
+            return hit.collider != null;
+        }
+
+        // Where the line origin + t * dir is inside the box: t0..t1, and the axis of entry.
+        static bool Slab(Vector3 o, Vector3 dir, Vector3 min, Vector3 max, out float t0, out float t1, out int axis)
+        {
+            t0 = float.NegativeInfinity; t1 = float.PositiveInfinity; axis = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                float p = A(o, i), d = A(dir, i), lo = A(min, i), hi = A(max, i);
+                if (Mathf.Abs(d) < 1e-9f) { if (p < lo || p > hi) return false; continue; }
+                float a = (lo - p) / d, b = (hi - p) / d;
+                if (a > b) { float x = a; a = b; b = x; }
+                if (a > t0) { t0 = a; axis = i; }
+                if (b < t1) t1 = b;
+            }
+            return t0 <= t1;
+        }
+        static float A(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }
+
+        // Enabled colliders of active scene objects whose layer is in the mask.
+        static List<Collider> Colliders(int mask)
+        {
+            var l = new List<Collider>();
+            foreach (var c in Scene<Collider>()) if (c.enabled && (mask & (1 << c.gameObject.layer)) != 0) l.Add(c);
+            return l;
+        }
+
+        // Components of type T on active objects of the current scene, in hierarchy order.
+        internal static List<T> Scene<T>() where T : Component
+        {
+            var l = new List<T>();
+            foreach (var r in Engine.Roots) Walk(r, l);
+            return l;
+        }
+        static void Walk<T>(GameObject go, List<T> l) where T : Component
+        {
+            if (!go.activeSelf || go.destroyed) return;
+            foreach (var c in go.components) if (c is T t) l.Add(t);
+            foreach (var ch in go.transform.children) Walk(ch.gameObject, l);
+        }
+
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        // One fixed step: moves the rigidbodies, then sends enter messages for pairs that began to overlap.
+        internal static void Simulate(float dt)
+        {
+            foreach (var rb in Scene<Rigidbody>()) rb.Step(dt);
+            var cs = Colliders(AllLayers);
+            var min = new Vector3[cs.Count]; var max = new Vector3[cs.Count];
+            for (int i = 0; i < cs.Count; i++) cs[i].Box(out min[i], out max[i]);
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < cs.Count; i++)
+                for (int j = i + 1; j < cs.Count; j++)
+                {
+                    Collider a = cs[i], b = cs[j];
+                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    if (ra == null && rb == null || ra == rb) continue;
+                    if (max[i].x < min[j].x || max[j].x < min[i].x || max[i].y < min[j].y || max[j].y < min[i].y || max[i].z < min[j].z || max[j].z < min[i].z) continue;
+                    now.Add((a, b));
+                    if (touching.Contains((a, b)) || touching.Contains((b, a))) continue;
+                    if (a.isTrigger || b.isTrigger) { Send(a, ra, "OnTriggerEnter", b); Send(b, rb, "OnTriggerEnter", a); continue; }
+                    if ((ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
+                    // Contact at the middle of the overlap; the normal leaves the other box along the axis of least overlap.
+                    Vector3 lo = new Vector3(Mathf.Max(min[i].x, min[j].x), Mathf.Max(min[i].y, min[j].y), Mathf.Max(min[i].z, min[j].z));
+                    Vector3 hi = new Vector3(Mathf.Min(max[i].x, max[j].x), Mathf.Min(max[i].y, max[j].y), Mathf.Min(max[i].z, max[j].z));
+                    Vector3 o = hi - lo, dc = (min[i] + max[i] - min[j] - max[j]) * 0.5f, n = Vector3.zero;
+                    if (o.x <= o.y && o.x <= o.z) n.x = Mathf.Sign(dc.x); else if (o.y <= o.z) n.y = Mathf.Sign(dc.y); else n.z = Mathf.Sign(dc.z);
+                    Vector3 p = (lo + hi) * 0.5f, va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
+                    Send(a, ra, "OnCollisionEnter", new Collision { collider = b, rigidbody = rb, relativeVelocity = va - vb, contacts = new[] { new ContactPoint { point = p, normal = n } } });
+                    Send(b, rb, "OnCollisionEnter", new Collision { collider = a, rigidbody = ra, relativeVelocity = vb - va, contacts = new[] { new ContactPoint { point = p, normal = -n } } });
+                }
+            touching = now;
+        }
+
+        // To the collider's object and to its rigidbody's object.
+        static void Send(Collider c, Rigidbody r, string message, object arg)
+        {
+            if (c.gameObject.activeInHierarchy) c.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            if (r != null && r.gameObject != c.gameObject && r.gameObject.activeInHierarchy) r.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}
