@@ -37,7 +37,7 @@ namespace UnityEngine
             inFrame = true;
             Time.frameCount++;
             Time.deltaTime = dt * Time.timeScale; Time.time += Time.deltaTime; Time.realtimeSinceStartup += dt;
-            foreach (var c in Live()) if (c is MonoBehaviour m && m.onEnabled && !m.started) { m.started = true; Call(m, "Start"); }
+            foreach (var m in Live()) if (m.onEnabled && !m.started) { m.started = true; Call(m, "Start"); }
             if (Time.timeScale > 0f)
             {
                 float frameDelta = Time.deltaTime;
@@ -70,20 +70,21 @@ namespace UnityEngine
             scenes[name]();
         }
 
-        static List<Component> Live()
+        // Scripts of the scene in creation order.
+        static List<MonoBehaviour> Live()
         {
-            var l = new List<Component>();
-            foreach (var g in objects.ToArray()) if (g.InScene) l.AddRange(g.components);
+            var l = new List<MonoBehaviour>();
+            foreach (var g in objects.ToArray()) if (g.InScene) foreach (var c in g.components) if (c is MonoBehaviour m) l.Add(m);
             return l;
         }
         static void Each(string message)
         {
-            foreach (var c in Live()) if (c.onEnabled && !c.destroyed && !(c is MonoBehaviour m && !m.started)) Call(c, message);
+            foreach (var m in Live()) if (m.onEnabled && m.started && !m.destroyed) Call(m, message);
         }
         static List<Coroutine> Coroutines()
         {
             var l = new List<Coroutine>();
-            foreach (var c in Live()) if (c is MonoBehaviour m) l.AddRange(m.coroutines);
+            foreach (var m in Live()) l.AddRange(m.coroutines);
             return l;
         }
 
@@ -164,8 +165,9 @@ namespace UnityEngine
                 foreach (var x in all) { x.destroyed = true; objects.Remove(x); foreach (var c in x.components) { c.destroyed = true; (c as MonoBehaviour)?.coroutines.Clear(); } }
                 g.transform.parent?.children.Remove(g.transform);
             }
-            else if (o is Component c && !(c is Transform))
+            else if (o is Component c)
             {
+                if (c is Transform) return;
                 if (c.onEnabled) { c.onEnabled = false; Call(c, "OnDisable"); }
                 if (c.awoken) Call(c, "OnDestroy");
                 c.destroyed = true; (c as MonoBehaviour)?.coroutines.Clear();
@@ -218,16 +220,15 @@ namespace UnityEngine
 
         static bool IsSystem(Type t) { return t.Namespace != null && t.Namespace.StartsWith("System"); }
 
+        // Unity objects of the hierarchy map to their copies, others are shared; arrays, lists and [Serializable] classes are copied.
         static object Copy(object v, Dictionary<object, object> map)
         {
-            if (v == null) return null;
-            var t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string) return v;
+            if (v == null || v is ValueType || v is string) return v;
             if (map.TryGetValue(v, out var m)) return m;
-            if (v is Object) return v;
+            var t = v.GetType();
             if (v is Array a)
             {
-                if (t.GetElementType().IsPrimitive) return a.Clone();
+                if (t.GetElementType().IsValueType) return a.Clone();
                 var b = Array.CreateInstance(t.GetElementType(), a.Length);
                 map[v] = b;
                 for (int i = 0; i < a.Length; i++) b.SetValue(Copy(a.GetValue(i), map), i);
@@ -240,9 +241,8 @@ namespace UnityEngine
                 foreach (var x in (IList)v) l.Add(Copy(x, map));
                 return l;
             }
-            if (IsSystem(t) || !(t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false))) return v;
-            var o = t.IsValueType || t.GetConstructor(All & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) == null
-                ? RuntimeHelpers.GetUninitializedObject(t) : Activator.CreateInstance(t, true);
+            if (v is Object || IsSystem(t) || !t.IsDefined(typeof(SerializableAttribute), false)) return v;
+            var o = RuntimeHelpers.GetUninitializedObject(t);
             map[v] = o;
             CopyFields(v, o, t, null, map);
             return o;

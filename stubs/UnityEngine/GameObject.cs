@@ -60,13 +60,15 @@ namespace UnityEngine
             return l.ToArray();
         }
 
-        // Calls the named method on every component that has it (any access level).
+        // Calls the named method on every component that has it (any access level); inactive objects get no messages.
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
+            if (!activeInHierarchy) return;
             bool found = false;
             foreach (var c in components.ToArray()) found |= Engine.Call(c, methodName, value);
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
         // Finds an active scene object by name, or by a "/"-separated path of names (from a root when it starts with "/").
         public static GameObject Find(string name)
