@@ -40,6 +40,6 @@ public static class Vungle
     public static event Action onCachedAdAvailableEvent;
 
     public static void init(string androidAppId, string iosAppId) { PluginLog.Add("Vungle: init " + androidAppId); }
-    public static bool isAdvertAvailable() { return false; }
+    public static bool isAdvertAvailable() { return true; }
     public static void playAd(bool incentivized, string user) { PluginLog.Add("Vungle: playAd"); }
 }

@@ -44,7 +44,7 @@ namespace UnionAssets.FLE
 public class SA_Singleton<T> : EventDispatcher where T : MonoBehaviour
 {
     static T _instance;
-    public static T instance { get { if ((object)_instance == null) _instance = Engine.Prefab(typeof(T).Name).AddComponent<T>(); return _instance; } }
+    public static T instance { get { if (_instance == null) _instance = Engine.Prefab(typeof(T).Name).AddComponent<T>(); return _instance; } }
 }
 
 // Everything the stand-ins were asked, in order ("AdMob: CreateAdBanner BANNER", ...).
