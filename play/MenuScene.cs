@@ -303,6 +303,7 @@ namespace Play
 				{
 					var t = Add<UIToggle>(g, n);
 					t.group = i + 1;
+					t.optionCanBeNone = groups[i].toggles != null; // a weapon slot may stay empty
 					t.onChange.Add(new EventDelegate(groups[i].changed));
 				}
 			}
