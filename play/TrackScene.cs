@@ -137,8 +137,8 @@ namespace Play
 			trigger.size = new Vector3(0.5f, 6f, 2f * HalfWidth + 2f);
 			trigger.isTrigger = true;
 
-			// Waypoints round the loop, the first just past the line. Computer cars slow down in the bends (to a speed they can
-			// take at half steer), may use nitro at every third and jump anywhere.
+			// Waypoints round the loop, the first just past the line. Computer cars slow down in the bends (km/h: the radius
+			// in metres plus 15), may use nitro at every third and jump anywhere.
 			var data = Root("Track data");
 			data.tag = "track_data";
 			var track_data = data.AddComponent<TrackDataScript>();
@@ -150,7 +150,7 @@ namespace Play
 				var wp = Add<WaypointScript>(data, "Waypoint " + (i + 1));
 				wp.transform.position = p + Vector3.up * 3f;
 				wp.order = i + 1;
-				if (dir.x * dir.x < 0.99f) wp.slow_to_speed_kmh = 3.6f * Mathf.Sqrt(22.5f * (R / 2f - 6f));
+				if (Mathf.Abs(p.x) > S / 2f) wp.slow_to_speed_kmh = R + 15f;
 				wp.slow_to_speed_when_bypass_kmh = wp.slow_to_speed_kmh * 0.9f;
 				wp.allow_use_nos = i % 3 == 1;
 				wp.allow_use_jump_pneumatics = true;
@@ -415,7 +415,7 @@ namespace Play
 				else
 				{
 					car.AddComponent<CarVisuals>();
-					car.AddComponent<AIScript>().full_steer_strength_angle = 30f;
+					car.AddComponent<AIScript>();
 					var shadow = car.AddComponent<DynamicDecalShadowScript>();
 					shadow.center = control.CenterOfMass;
 					shadow.track_mask = 1 << TrackLayer;

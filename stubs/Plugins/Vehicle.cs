@@ -60,8 +60,8 @@ public class CarControl : MonoBehaviour
         float grip = (frontSidewaysGrip + rearSidewaysGrip * (1f - 0.7f * handbrakeInput)) * 0.5f;
         vs *= Mathf.Clamp01(1f - grip * 8f * dt);
 
-        // Yaw rate grows with steer and speed; the turn radius widens at speed (constant steer drives a circle).
-        float yaw = steerInput * vf / (6f + vf * vf / (25f * grip + 0.01f));
+        // Yaw rate grows with steer and speed: constant steer drives a circle of 12/steer metres at any speed.
+        float yaw = steerInput * vf / 12f;
         Quaternion turn = Quaternion.AngleAxis(yaw * dt * Mathf.Rad2Deg, Vector3.up);
         rb.velocity = turn * (f * vf + r * vs) + Vector3.up * v.y;
         // The rigidbody turns the car by its angular velocity; roll and pitch spin dies out on the ground.
