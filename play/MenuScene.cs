@@ -196,7 +196,10 @@ namespace Play
 			string[] names = { "EASY", "MEDIUM", "HARD" };
 			for (int i = 0; i < names.Length; i++) Label(levels, names[i], names[i]).transform.localPosition = new Vector3(200f * i, 0f, 0f);
 			mc.difficulty_selected = levels.AddComponent<RememberOnCenterScript>();
-			Button(diffStep, "Start Button", "Start", mc.CreateChampionshipDataForNewChampionship, nav.DisableNewChampionshipStage);
+			var toName = diffStep.AddComponent<ActivateNextStepScript>();
+			toName.disable_target = diffStep;
+			toName.target = nameStep;
+			Button(diffStep, "Start Button", "Start", mc.CreateChampionshipDataForNewChampionship, nav.DisableNewChampionshipStage, toName.Execute);
 
 			// Championship stage: the garage with cash, paint and the shop.
 			var champ = nav.championship_stage = Go(ui, "Championship Panel", false);
