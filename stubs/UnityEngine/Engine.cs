@@ -13,6 +13,10 @@ namespace UnityEngine
         internal static readonly List<(Object obj, float time)> pendingDestroy = new List<(Object, float)>();
         internal static string pendingLoad;
         internal static bool inFrame;
+        // Bumped whenever objects' activation, hierarchy or components change; cached scene lists compare it.
+        internal static int version;
+        static List<MonoBehaviour> live;
+        static int liveVersion = -1;
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
         static float fixedTime;
@@ -25,7 +29,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
-            objects.Clear(); pendingDestroy.Clear(); pendingLoad = null; inFrame = false; fixedTime = 0f;
+            objects.Clear(); pendingDestroy.Clear(); version++; pendingLoad = null; inFrame = false; fixedTime = 0f;
             Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0f; Time.frameCount = 0;
             Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
             Input.Reset();
@@ -70,11 +74,13 @@ namespace UnityEngine
             scenes[name]();
         }
 
-        // Scripts of the scene in creation order.
+        // Scripts of the scene in creation order; a new list after every change, so callers may iterate while messages change the scene.
         static List<MonoBehaviour> Live()
         {
+            if (liveVersion == version) return live;
             var l = new List<MonoBehaviour>();
-            foreach (var g in objects.ToArray()) if (g.InScene) foreach (var c in g.components) if (c is MonoBehaviour m) l.Add(m);
+            foreach (var g in objects) if (g.InScene) foreach (var c in g.components) if (c is MonoBehaviour m) l.Add(m);
+            live = l; liveVersion = version;
             return l;
         }
         static void Each(string message)
@@ -141,8 +147,10 @@ namespace UnityEngine
         }
 
         // Brings the subtree's components up to date with activation: Awake once, OnEnable/OnDisable on change.
-        internal static void Refresh(GameObject go)
+        // `changed`: false when activation, hierarchy and components stay as they were (scene lists stay valid).
+        internal static void Refresh(GameObject go, bool changed = true)
         {
+            if (changed) version++;
             foreach (var g in Subtree(go))
                 foreach (var c in g.components.ToArray())
                 {
@@ -174,6 +182,7 @@ namespace UnityEngine
                 c.go.components.Remove(c);
             }
             else o.destroyed = true;
+            version++;
         }
 
         // Instantiate: copies the hierarchy field by field, pointing references into it at the copy; the copy is a new scene root.

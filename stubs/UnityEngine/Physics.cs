@@ -28,14 +28,49 @@ namespace UnityEngine
         internal virtual void Local(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.one; }
 
         // World axis-aligned box around the local box scaled by lossyScale and turned by the rotation.
+        // Reused while the local box and every transform up the chain (parent, local position, rotation, scale) are as they were.
         internal void Box(out Vector3 min, out Vector3 max)
         {
-            Local(out var c, out var s);
-            var t = transform; var q = t.rotation;
-            Vector3 e = Vector3.Scale(s * 0.5f, t.lossyScale), p = t.TransformPoint(c);
-            Vector3 a = q * new Vector3(e.x, 0, 0), b = q * new Vector3(0, e.y, 0), d = q * new Vector3(0, 0, e.z);
-            var w = new Vector3(Mathf.Abs(a.x) + Mathf.Abs(b.x) + Mathf.Abs(d.x), Mathf.Abs(a.y) + Mathf.Abs(b.y) + Mathf.Abs(d.y), Mathf.Abs(a.z) + Mathf.Abs(b.z) + Mathf.Abs(d.z));
-            min = p - w; max = p + w;
+            Local(out var p, out var s);
+            if (!Same(p, s))
+            {
+                fromC = p; fromS = s;
+                int n = 0; for (var t = transform; t != null; t = t.parent) n++;
+                if (from.Length != n) from = new (Transform, Vector3, Quaternion, Vector3)[n];
+                n = 0; for (var t = transform; t != null; t = t.parent) from[n++] = (t, t.localPosition, t.localRotation, t.localScale);
+                World(transform, ref p, out var q, out var ls);
+                Vector3 e = Vector3.Scale(s * 0.5f, ls);
+                Vector3 a = q * new Vector3(e.x, 0, 0), b = q * new Vector3(0, e.y, 0), d = q * new Vector3(0, 0, e.z);
+                var w = new Vector3(Mathf.Abs(a.x) + Mathf.Abs(b.x) + Mathf.Abs(d.x), Mathf.Abs(a.y) + Mathf.Abs(b.y) + Mathf.Abs(d.y), Mathf.Abs(a.z) + Mathf.Abs(b.z) + Mathf.Abs(d.z));
+                boxMin = p - w; boxMax = p + w;
+            }
+            min = boxMin; max = boxMax;
+        }
+        // The last box and what it was made from: the local box, then each transform up to the root with its local values.
+        Vector3 fromC, fromS, boxMin, boxMax;
+        (Transform t, Vector3 p, Quaternion r, Vector3 s)[] from = new (Transform, Vector3, Quaternion, Vector3)[0];
+        bool Same(Vector3 c, Vector3 s)
+        {
+            if (from.Length == 0 || c.x != fromC.x || c.y != fromC.y || c.z != fromC.z || s.x != fromS.x || s.y != fromS.y || s.z != fromS.z) return false;
+            var t = transform;
+            for (int i = 0; i < from.Length; i++, t = t.parent)
+            {
+                ref var f = ref from[i];
+                if ((object)t != f.t || t.localPosition.x != f.p.x || t.localPosition.y != f.p.y || t.localPosition.z != f.p.z
+                    || t.localRotation.x != f.r.x || t.localRotation.y != f.r.y || t.localRotation.z != f.r.z || t.localRotation.w != f.r.w
+                    || t.localScale.x != f.s.x || t.localScale.y != f.s.y || t.localScale.z != f.s.z) return false;
+            }
+            return (object)t == null;
+        }
+
+        // TransformPoint(p), rotation and lossyScale in one walk up the parents, with the same arithmetic as Transform's.
+        static void World(Transform t, ref Vector3 p, out Quaternion q, out Vector3 s)
+        {
+            Vector3 ls = t.localScale; Quaternion lr = t.localRotation;
+            p = t.localPosition + lr * new Vector3(p.x * ls.x, p.y * ls.y, p.z * ls.z);
+            if (t.parent == null) { q = lr; s = ls; return; }
+            World(t.parent, ref p, out var pq, out var ps);
+            q = pq * lr; s = new Vector3(ps.x * ls.x, ps.y * ls.y, ps.z * ls.z);
         }
     }
 
@@ -143,8 +178,9 @@ namespace UnityEngine
         public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layermask = DefaultRaycastLayers)
         {
             var r = Vector3.one * radius;
-            foreach (var c in Colliders(layermask))
+            foreach (var c in Scene<Collider>())
             {
+                if (!In(c, layermask)) continue;
                 c.Box(out var min, out var max);
                 if (Slab(start, end - start, min - r, max + r, out float t0, out float t1, out _) && t1 >= 0f && t0 <= 1f) return true;
             }
@@ -157,8 +193,9 @@ namespace UnityEngine
             hit = default(RaycastHit);
             var d = direction.normalized;
             if (d == Vector3.zero) return false;
-            foreach (var c in Colliders(mask))
+            foreach (var c in Scene<Collider>())
             {
+                if (!In(c, mask)) continue;
                 c.Box(out var min, out var max);
                 if (!Slab(origin, d, min, max, out float t0, out _, out int ax) || t0 < 0f || t0 > distance) continue;
                 distance = t0;
@@ -173,34 +210,33 @@ namespace UnityEngine
         static bool Slab(Vector3 o, Vector3 dir, Vector3 min, Vector3 max, out float t0, out float t1, out int axis)
         {
             t0 = float.NegativeInfinity; t1 = float.PositiveInfinity; axis = 0;
-            for (int i = 0; i < 3; i++)
-            {
-                float p = A(o, i), d = A(dir, i), lo = A(min, i), hi = A(max, i);
-                if (Mathf.Abs(d) < 1e-9f) { if (p < lo || p > hi) return false; continue; }
-                float a = (lo - p) / d, b = (hi - p) / d;
-                if (a > b) { float x = a; a = b; b = x; }
-                if (a > t0) { t0 = a; axis = i; }
-                if (b < t1) t1 = b;
-            }
-            return t0 <= t1;
+            return Axis(o.x, dir.x, min.x, max.x, 0, ref t0, ref t1, ref axis) && Axis(o.y, dir.y, min.y, max.y, 1, ref t0, ref t1, ref axis)
+                && Axis(o.z, dir.z, min.z, max.z, 2, ref t0, ref t1, ref axis) && t0 <= t1;
         }
-        static float A(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }
-
-        // Enabled colliders of active scene objects whose layer is in the mask.
-        static List<Collider> Colliders(int mask)
+        static bool Axis(float p, float d, float lo, float hi, int i, ref float t0, ref float t1, ref int axis)
         {
-            var l = new List<Collider>();
-            foreach (var c in Scene<Collider>()) if (c.enabled && (mask & (1 << c.gameObject.layer)) != 0) l.Add(c);
-            return l;
+            if (d < 1e-9f && d > -1e-9f) return !(p < lo || p > hi);
+            float a = (lo - p) / d, b = (hi - p) / d;
+            if (a > b) { float x = a; a = b; b = x; }
+            if (a > t0) { t0 = a; axis = i; }
+            if (b < t1) t1 = b;
+            return true;
         }
+
+        // Enabled and its layer in the mask.
+        static bool In(Collider c, int mask) { return c.enabled && (mask & (1 << c.gameObject.layer)) != 0; }
 
         // Components of type T on active objects of the current scene, in hierarchy order.
+        // Cached until the scene changes (Engine.version); a change makes a new list, so callers must not modify it.
         internal static List<T> Scene<T>() where T : Component
         {
+            if (Cache<T>.version == Engine.version && Cache<T>.list != null) return Cache<T>.list;
             var l = new List<T>();
             foreach (var r in Engine.Roots) Walk(r, l);
-            return l;
+            Cache<T>.version = Engine.version;
+            return Cache<T>.list = l;
         }
+        static class Cache<T> { internal static List<T> list; internal static int version; }
         static void Walk<T>(GameObject go, List<T> l) where T : Component
         {
             if (!go.activeSelf || go.destroyed) return;
@@ -208,21 +244,26 @@ namespace UnityEngine
             foreach (var ch in go.transform.children) Walk(ch.gameObject, l);
         }
 
-        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        // Pairs overlapping after the last step; `now` is the set being filled (the two swap, keeping their capacity).
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>(), now = new HashSet<(Collider, Collider)>();
 
         // One fixed step: moves the rigidbodies, then sends enter messages for pairs that began to overlap.
         internal static void Simulate(float dt)
         {
             foreach (var rb in Scene<Rigidbody>()) rb.Step(dt);
-            var cs = Colliders(AllLayers);
-            var min = new Vector3[cs.Count]; var max = new Vector3[cs.Count];
-            for (int i = 0; i < cs.Count; i++) cs[i].Box(out min[i], out max[i]);
-            var now = new HashSet<(Collider, Collider)>();
+            var cs = Scene<Collider>().FindAll(c => c.enabled);
+            var min = new Vector3[cs.Count]; var max = new Vector3[cs.Count]; var body = new Rigidbody[cs.Count];
+            for (int i = 0; i < cs.Count; i++) { cs[i].Box(out min[i], out max[i]); body[i] = cs[i].attachedRigidbody; }
+            now.Clear();
+            // Pairs (i, j > i) in order; one without a rigidbody is only paired with those that have one.
+            List<int> all = new List<int>(), moving = new List<int>();
+            for (int i = 0; i < cs.Count; i++) { all.Add(i); if ((object)body[i] != null) moving.Add(i); }
             for (int i = 0; i < cs.Count; i++)
-                for (int j = i + 1; j < cs.Count; j++)
+                foreach (int j in (object)body[i] == null ? moving : all)
                 {
+                    if (j <= i) continue;
                     Collider a = cs[i], b = cs[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = body[i], rb = body[j];
                     if (ra == null && rb == null || ra == rb) continue;
                     if (max[i].x < min[j].x || max[j].x < min[i].x || max[i].y < min[j].y || max[j].y < min[i].y || max[i].z < min[j].z || max[j].z < min[i].z) continue;
                     now.Add((a, b));
@@ -238,7 +279,7 @@ namespace UnityEngine
                     Send(a, ra, "OnCollisionEnter", new Collision { collider = b, rigidbody = rb, relativeVelocity = va - vb, contacts = new[] { new ContactPoint { point = p, normal = n } } });
                     Send(b, rb, "OnCollisionEnter", new Collision { collider = a, rigidbody = ra, relativeVelocity = vb - va, contacts = new[] { new ContactPoint { point = p, normal = -n } } });
                 }
-            touching = now;
+            (touching, now) = (now, touching);
         }
 
         // To the collider's object and to its rigidbody's object.
