@@ -22,6 +22,7 @@ namespace Play
 			Engine.RegisterScene("menu", MenuScene.Build);
 			foreach (var s in TrackScene.scene_names) { var n = s; Engine.RegisterScene(n, () => TrackScene.Build(n)); }
 			ResetStatics();
+			MSP_Input.GyroAccel.SetRoll(0f);
 			// The billing plug-in's product list (its settings in the editor): the game's SKUs.
 			foreach (var f in typeof(GameBillingManager).GetFields())
 				if (f.IsLiteral) SA_Singleton<AndroidInAppPurchaseManager>.instance.addProduct((string)f.GetValue(null));
@@ -124,12 +125,14 @@ namespace Play
 
 		static bool Exists(string path) { try { Find(path); return true; } catch (ArgumentException) { return false; } }
 
-		// Every shown label with text, depth first in scene order.
+		// Every shown label (or GUI text) with text, depth first in scene order.
 		static void Show(Transform t, TextWriter o)
 		{
 			if (!t.gameObject.activeSelf) return;
 			var l = t.GetComponent<UILabel>();
-			if (l != null && l.enabled && !string.IsNullOrEmpty(l.text)) o.WriteLine(PathOf(t) + ": " + l.text.Replace("\n", " "));
+			var g = t.GetComponent<GUIText>();
+			string text = l != null && l.enabled ? l.text : g != null && g.enabled ? g.text : null;
+			if (!string.IsNullOrEmpty(text)) o.WriteLine(PathOf(t) + ": " + text.Replace("\n", " "));
 			foreach (Transform c in t) Show(c, o);
 		}
 	}

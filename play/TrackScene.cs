@@ -12,7 +12,7 @@ namespace Play
 		// Per track: lap length and straight length (no straight: a circle), in metres, as the menu lists them.
 		static readonly float[,] layouts = { { 600f, 0f }, { 800f, 0f }, { 1000f, 280f } };
 		const float HalfWidth = 10f, WpSpacing = 24f;
-		const int TrackLayer = 11, FinishLayer = 8, CarLayer = 9, TestLayer = 10;
+		const int TrackLayer = 11, FinishLayer = 8, CarLayer = 9, TestLayer = 10, UILayer = 5;
 
 		static readonly List<GameObject> roots = new List<GameObject>(), prefabs = new List<GameObject>();
 		static float R, S;
@@ -63,13 +63,14 @@ namespace Play
 		}
 		static Texture2D Tex(string name) { return new Texture2D(1, 1) { name = name }; }
 		// A solid box from min to max that decals can land on: collider, mesh and renderer.
-		static void Block(GameObject p, string name, Vector3 min, Vector3 max)
+		static GameObject Block(GameObject p, string name, Vector3 min, Vector3 max, string material = "concrete")
 		{
 			Vector3 center = (min + max) * 0.5f, size = max - min;
 			var g = Go(p, name, center.x, center.y, center.z);
 			g.AddComponent<BoxCollider>().size = size;
 			g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name, vertices = new[] { size * -0.5f, size * 0.5f } };
-			Renderer(g, "concrete");
+			Renderer(g, material);
+			return g;
 		}
 
 		// The centre line at distance s from the start: a straight, a bend, the other straight, the other bend (clockwise seen from above).
@@ -128,6 +129,10 @@ namespace Play
 					Block(barriers, "Outer " + j, new Vector3(Mathf.Min(x, sx * (S / 2f + far)), 0f, -far), new Vector3(Mathf.Max(x, sx * (S / 2f + far)), 3f, -z));
 				}
 
+			// Grass in the middle of the infield, on the default layer, well away from the road: a car that lands on it is reset.
+			float h = rin / 2f;
+			Block(Root("Grass"), "Infield grass", new Vector3(-S / 2f - h, -0.5f, -h), new Vector3(S / 2f + h, 0.2f, h), "grass").AddComponent<SurfaceScript>();
+
 			// The finish line across the start straight, a trigger on its own layer.
 			var line = Root("Finish line");
 			line.tag = "finish_line";
@@ -136,6 +141,15 @@ namespace Play
 			var trigger = line.AddComponent<BoxCollider>();
 			trigger.size = new Vector3(0.5f, 6f, 2f * HalfWidth + 2f);
 			trigger.isTrigger = true;
+			// The start line painted on the asphalt: a quad made with the decal tool, 2 m deep across the road, the lower half of its texture.
+			var paint = Go(line, "Start line paint", 0f, -0.99f, 0f).AddComponent<VeldaLin.Decals.qd_Decal>();
+			paint.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+			paint.transform.localScale = new Vector3(2f, 2f * HalfWidth, 1f);
+			paint.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "Quad", vertices = new[] { new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f) }, normals = new[] { -Vector3.forward, -Vector3.forward, -Vector3.forward, -Vector3.forward } };
+			paint.gameObject.AddComponent<qd_DecalDebug>();
+			paint.SetTexture(Tex("start_line"));
+			paint.SetUVRect(new Rect(0f, 0f, 1f, 0.5f));
+			Renderer(paint.gameObject, "start_line").material.mainTexture = paint.texture;
 
 			// Waypoints round the loop, the first just past the line. Computer cars slow down in the bends (km/h: the radius
 			// in metres plus 15), may use nitro at every third and jump anywhere.
@@ -176,7 +190,7 @@ namespace Play
 
 			var intro = new GameObject("Intro camera");
 			intro.SetActive(false);
-			intro.AddComponent<Camera>();
+			intro.AddComponent<Camera>().cullingMask = ~(1 << UILayer);
 			intro.transform.position = At(finish, out dir) + new Vector3(0f, 15f, 35f);
 			intro.transform.rotation = Quaternion.LookRotation(new Vector3(0f, -15f, -35f));
 
@@ -188,6 +202,8 @@ namespace Play
 			var decals = main.AddComponent<DecalSystemScript>();
 			var fast_decals = main.AddComponent<FastDecalsRenderer>();
 			main.AddComponent<MSP_Input.GyroAccel>();
+			main.AddComponent<MSP_Input.VirtualJoystick>().virtualJoystick = new[] { new MSP_Input.VirtualJoystick.Joystick { name = "Joystick", buttonTexture = Tex("joystick_button"), backgroundTexture = Tex("joystick_background") } };
+			main.AddComponent<MSP_Input.VirtualTouchpad>().virtualTouchPad = new[] { new MSP_Input.VirtualTouchpad.Touchpad { name = "Touchpad", backgroundTexture = Tex("touchpad") } };
 			var joy = main.AddComponent<JoystickScript>();
 			joy.Circle1_texture = Tex("joystick_circle");
 			joy.Circle2_texture = Tex("joystick_knob");
@@ -200,11 +216,15 @@ namespace Play
 			// The UI root: HUD, pause menu, loading panel, results and reward popups, UI camera.
 			var ui = Root("UI Root");
 			ui.tag = "main_ui_root";
+			ui.layer = UILayer;
 			var pause_menu_script = ui.AddComponent<PauseMenuScript>();
 			var ui_camera = Add<Camera>(ui, "Camera");
 			ui_camera.isOrthoGraphic = true;
 			ui_camera.orthographicSize = 1f;
 			ui_camera.gameObject.tag = "ui_camera";
+			ui_camera.cullingMask = 1 << UILayer;
+			// The HUD Text example's root for the cars' floating texts, and its chat manager.
+			Go(ui, "HUD Root").AddComponent<HUDRoot>().gameObject.AddComponent<ChatManager>();
 			Label(ui, "Rocket alert label", "Rocket alert!", false);
 
 			var hud = Go(ui, "HUD");
@@ -297,10 +317,12 @@ namespace Play
 			reward.button_for_escape = Button(reward.gameObject, "Button ok", "OK", main_script.FinishRace);
 			arbiter.reward_table = reward;
 
-			// Prefabs the cars use: rival name tag, test collider, rockets, mines, explosion.
+			// Prefabs the cars use: rival name tag, floating HUD text, test collider, rockets, mines, explosion.
 			var tag = Prefab("Name tag").AddComponent<MyUIFollowTarget>();
 			tag.flag_sprite = Add<UISprite>(tag.gameObject, "Flag");
 			tag.name_label = Label(tag.gameObject, "Name");
+			var hud_text = Prefab("HUD text");
+			hud_text.AddComponent<HUDTextScript>().hud_text = Add<HUDText>(hud_text, "Text");
 			var test_collider = Prefab("Player collider");
 			test_collider.layer = TestLayer;
 			test_collider.AddComponent<BoxCollider>().size = new Vector3(1.9f, 1.3f, 4.4f);
@@ -346,6 +368,7 @@ namespace Play
 				player.target_for_hud = car.transform;
 				player.alert_rockets_beep = Sound(car, "rocket_alert");
 				player.alert_rockets_max_dist_sqr = 2500f;
+				car.AddComponent<ChatParticipant>().prefab = hud_text;
 
 				var body = Go(car, "sportCoupe");
 				player.car_mesh_renderer = Renderer(Go(body, "Body"), "paint", "glass", "rear_light");
@@ -404,6 +427,11 @@ namespace Play
 					mirror.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 					mirror.AddComponent<MirrorCameraScript>();
 					car.AddComponent<LenghtMeterScript>().lenght_label = length_label;
+					// The lap timer: the current and the best lap, from the second crossing of the line.
+					var timer = car.AddComponent<FinishLineScript>();
+					timer.car = car.GetComponent<Rigidbody>();
+					timer.g_text_actual_time = Add<GUIText>(car, "Lap time");
+					timer.g_text_last_time = Add<GUIText>(car, "Best lap time");
 					var shadow = car.AddComponent<DecalShadowScript>();
 					shadow.f_d_renderer = fast_decals;
 					shadow.pos_correction = new Vector3(0f, 0f, 0.2f);

@@ -7,7 +7,7 @@ using Edelweiss.DecalSystem;
 using Analytics = UnityEngine.Cloud.Analytics.UnityAnalytics;
 
 // The track scenes' jobs (12-25), run through the start's commands as a player gives them. Job 20 (HUD) is checked
-// within the others: speed (14), position, weapons-free and lap-record labels (13), rival tags (12), counts (16), rocket alert (17).
+// within the others: speed (14), position, weapons-free and lap-record labels (13), rival tags (12), counts (16), rocket alert (17), lap timer (13).
 public class RaceTests
 {
 	// "@" stands for "UI Root/", "#" for the quick race equipment popup in the command lines.
@@ -90,6 +90,7 @@ public class RaceTests
 		var s = Do("wait 0.5", "show");
 		Assert.Contains("HUD/Weapons free label: Weapons free!", s);
 		Assert.Contains("HUD/Lap record label: New lap record!", s);
+		Assert.Contains("Player car(Clone)/Lap time: 0:0:", s);
 		Assert.True(Until(() => Human.arbiter_race_finished, 30));
 		s = Do("show");
 		Assert.Contains("HUD/Position label: 1/8", s);
