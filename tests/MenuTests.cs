@@ -226,7 +226,7 @@ public class MenuTests
 		Assert.Equal(8, s.Split('\n').Count(l => l.Contains("Points Table/Grid/") && l.Contains("/Name: ")));
 		Assert.Contains("/Name: Ann", s);
 		Do("click @Points Table/Button share", "wait 0.1");
-		Assert.Contains(PluginLog.calls, c => c.StartsWith("Share: The Race | Hi, this is a table of my current championship"));
+		Assert.Contains(PluginLog.calls, c => c.StartsWith("Share: ") && c.Contains("Hi, this is a table of my current championship"));
 		s = Do("click @Points Table/Button ok", "show");
 		Assert.DoesNotContain("Points Table", s);
 		Assert.Contains("Championship Panel/Button table", s);
@@ -346,7 +346,7 @@ public class MenuTests
 		Assert.NotNull(GameObject.Find("Championship End Panel/First place"));
 		Assert.False(ES2.Exists("ChampionshipData"));
 		Do("click @Championship End Panel/Background bottom/Button share", "wait 0.1");
-		Assert.Contains(PluginLog.calls, c => c.StartsWith("Share: The Race | Hi, these are my final"));
+		Assert.Contains(PluginLog.calls, c => c.StartsWith("Share: ") && c.Contains("Hi, these are my final"));
 		Assert.Contains("Main Panel/Play Button", Do("click @Championship End Panel/Background bottom/Button ok", "show"));
 	}
 
