@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Race referee on the main_object: starts the race, keeps the cars in order, counts laps, frees
@@ -53,7 +54,6 @@ public class ArbiterScript : MonoBehaviour {
 	/// </summary>
 	public float LapProgress (PlayerScript p)
 	{
-		if (p.next_arbiter_wp == null) return 0f;
 		float progress = p.next_arbiter_wp.dist_to_finish_line - (p.next_arbiter_wp.position - p.transform.position).magnitude;
 		if (progress < 0f) progress += TrackDataScript.track_lenght_from_wp;
 		return progress;
@@ -73,18 +73,8 @@ public class ArbiterScript : MonoBehaviour {
 	////////////////////////////////////////////////////////
 	public void CheckPlayerSequence ()
 	{
-		// A stable insertion sort, so cars level on every key keep their order.
-		for (int i = 1; i < players_ordered.Count; i++)
-		{
-			PlayerScript p = players_ordered[i];
-			int j = i - 1;
-			while (j >= 0 && ComparePlayers(players_ordered[j], p) > 0)
-			{
-				players_ordered[j + 1] = players_ordered[j];
-				j--;
-			}
-			players_ordered[j + 1] = p;
-		}
+		// OrderBy is stable, so cars level on every key keep their order.
+		players_ordered = players_ordered.OrderBy(p => p, Comparer<PlayerScript>.Create(ComparePlayers)).ToList();
 	}
 	////////////////////////////////////////////////////////
 	public void UpdatePlayerPositionLabelAndHUD ()
@@ -94,7 +84,7 @@ public class ArbiterScript : MonoBehaviour {
 			PlayerScript p = players_ordered[i];
 			p.player_position = players_ordered.Count - i;
 			p.UpdateHudName();
-			if (p.is_human && position_label != null)
+			if (p.is_human)
 				position_label.text = p.player_position + "/" + players_ordered.Count;
 		}
 	}
@@ -155,7 +145,7 @@ public class ArbiterScript : MonoBehaviour {
 		if (!p.weapons_free)
 		{
 			p.weapons_free = true;
-			if (p.is_human && ButtonControlScript.this_script != null)
+			if (p.is_human)
 			{
 				ButtonControlScript.this_script.EnableButtonsOnWeaponsFree();
 				StartCoroutine(ShowForAMoment(ButtonControlScript.this_script.weapons_free_label));
@@ -166,7 +156,7 @@ public class ArbiterScript : MonoBehaviour {
 		{
 			data.current_track_lap_record = lap_time;
 			data.stats_lap_records_beaten++;
-			if (lap_record_label != null) lap_record_label.gameObject.SetActive(true);
+			lap_record_label.gameObject.SetActive(true);
 		}
 		if (p.arbiter_lap_count >= lap_count)
 		{
@@ -178,7 +168,6 @@ public class ArbiterScript : MonoBehaviour {
 	////////////////////////////////////////////////////////
 	IEnumerator ShowForAMoment (GameObject label)
 	{
-		if (label == null) yield break;
 		label.SetActive(true);
 		yield return new WaitForSeconds(weapons_free_label_time);
 		label.SetActive(false);
@@ -232,7 +221,7 @@ public class ArbiterScript : MonoBehaviour {
 			foreach (PlayerScript p in players_ordered)
 			{
 				Opponent o = p.championship_opponent;
-				if (p.is_human || o == null) continue;
+				if (p.is_human) continue;
 				o.Points += GameSettings.race_points[p.player_position - 1];
 				if (p.player_position == 1) o.Wins++;
 				o.Cash += GameSettings.race_rewards[p.player_position - 1];
