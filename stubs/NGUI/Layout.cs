@@ -8,21 +8,20 @@ public class UIGrid : MonoBehaviour
 
 	public Arrangement arrangement;
 	public float cellWidth = 200f, cellHeight = 200f;
-	public int maxPerLine;
 
 	public bool repositionNow { set { if (value) enabled = true; } }
 
 	void Start() { Reposition(); enabled = false; }
 	void Update() { Reposition(); enabled = false; }
 
-	// Horizontal: left to right, maxPerLine per row, rows going down; Vertical: top to bottom, then the next column.
+	// Horizontal: left to right in one row; Vertical: top to bottom in one column.
 	public void Reposition()
 	{
 		int i = 0;
 		foreach (Transform t in transform)
 		{
 			if (!t.gameObject.activeSelf) continue;
-			int a = maxPerLine > 0 ? i % maxPerLine : i, b = maxPerLine > 0 ? i / maxPerLine : 0;
+			int a = i, b = 0;
 			if (arrangement == Arrangement.Vertical) { int c = a; a = b; b = c; }
 			t.localPosition = new Vector3(cellWidth * a, -cellHeight * b, t.localPosition.z);
 			i++;
@@ -72,8 +71,6 @@ public class UIScrollView : MonoBehaviour
 // Scrolls the parent scroll view so that the active child nearest the panel's centre sits on it.
 public class UICenterOnChild : MonoBehaviour
 {
-	public GameObject centeredObject;
-
 	public void Recenter()
 	{
 		UIScrollView sv = NGUITools.FindInParents<UIScrollView>(gameObject);
@@ -82,7 +79,6 @@ public class UICenterOnChild : MonoBehaviour
 		Transform best = null;
 		foreach (Transform t in transform)
 			if (t.gameObject.activeInHierarchy && (best == null || (t.position - center).sqrMagnitude < (best.position - center).sqrMagnitude)) best = t;
-		centeredObject = best.gameObject;
 		Transform pt = sv.transform;
 		Vector3 offset = pt.InverseTransformPoint(best.position) - pt.InverseTransformPoint(center);
 		sv.MoveRelative(new Vector3(-offset.x, -offset.y, 0f));

@@ -18,11 +18,9 @@ namespace Edelweiss.DecalSystem
     public class DecalProjector
     {
         public Vector3 Position;
-        public Quaternion Rotation;
-        public Vector3 Scale;
         public DecalProjector(Vector3 position, Quaternion rotation, Vector3 scale, float cullingAngle, float meshOffset, int uvRectangleIndex, int uv2RectangleIndex)
         {
-            Position = position; Rotation = rotation; Scale = scale;
+            Position = position;
         }
     }
 

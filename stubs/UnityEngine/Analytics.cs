@@ -6,10 +6,9 @@ namespace UnityEngine.Cloud.Analytics
 {
     public static class UnityAnalytics
     {
-        public static string projectId;
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> events = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
-        public static void StartSDK(string appId) { projectId = appId; Debug.Log("Analytics: StartSDK " + appId); }
+        public static void StartSDK(string appId) { Debug.Log("Analytics: StartSDK " + appId); }
         public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             events.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));

@@ -20,12 +20,12 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f;
         public bool loop, mute, playOnAwake = true;
         bool playing;
-        float started, pausedAt = -1f, oneShotEnd = float.NegativeInfinity;
+        float started, pausedAt = -1f;
 
         static float Now { get { return Time.realtimeSinceStartup; } }
         float Length(AudioClip c) { return c.length / Mathf.Max(Mathf.Abs(pitch), 1e-3f); }
 
-        public bool isPlaying { get { return playing && clip != null && (loop || Now - started < Length(clip)) || Now < oneShotEnd; } }
+        public bool isPlaying { get { return playing && clip != null && (loop || Now - started < Length(clip)); } }
 
         // Needs a clip and an enabled source on an active object; resumes after Pause.
         public void Play()
@@ -34,9 +34,8 @@ namespace UnityEngine
             started = pausedAt >= 0f ? Now - pausedAt : Now;
             pausedAt = -1f; playing = true;
         }
-        public void Stop() { playing = false; pausedAt = -1f; oneShotEnd = float.NegativeInfinity; }
+        public void Stop() { playing = false; pausedAt = -1f; }
         public void Pause() { if (isPlaying) pausedAt = Now - started; playing = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { if (clip != null) oneShotEnd = Mathf.Max(oneShotEnd, Now + Length(clip)); }
 
         void OnEnable() { if (playOnAwake) Play(); }
         void OnDisable() { Stop(); }

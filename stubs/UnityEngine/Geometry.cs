@@ -1,4 +1,4 @@
-// Plain stand-in for the Unity engine: rectangles, rays and boxes.
+// Plain stand-in for the Unity engine: rectangles and rays.
 using System.Globalization;
 
 namespace UnityEngine
@@ -29,12 +29,4 @@ namespace UnityEngine
 		public override string ToString() => $"Origin: {origin}, Dir: {dir}";
 	}
 
-	// Axis-aligned box.
-	public struct Bounds
-	{
-		public Vector3 center, size;
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-		public Vector3 min => center - size * 0.5f;
-		public Vector3 max => center + size * 0.5f;
-	}
 }

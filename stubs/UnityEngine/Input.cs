@@ -5,15 +5,13 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static HashSet<KeyCode> down = new HashSet<KeyCode>();
         static Dictionary<string, float> axes = new Dictionary<string, float>();
         static List<TouchState> fingers = new List<TouchState>();
         class TouchState { public int id; public Vector2 pos, prev; public bool isNew = true, ended; }
 
         public static Vector3 mousePosition { get; set; }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
 
         public static Touch[] touches
@@ -27,10 +25,8 @@ namespace UnityEngine
                 }).ToArray();
             }
         }
-        public static int touchCount { get { return fingers.Count; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
 
-        // Stand-in setters: a pressed key is down during the next frame and up the frame after.
+        // Stand-in setters: a pressed key is down during the next frame.
         public static void PressKey(KeyCode key) { down.Add(key); }
         public static void SetAxis(string name, float value) { axes[name] = value; }
         public static void SetTouch(int fingerId, Vector2 pos)
@@ -43,11 +39,11 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            up = down; down = new HashSet<KeyCode>();
+            down.Clear();
             fingers.RemoveAll(f => f.ended);
             foreach (var f in fingers) { f.isNew = false; f.prev = f.pos; }
         }
-        internal static void Reset() { down.Clear(); up.Clear(); axes.Clear(); fingers.Clear(); mousePosition = Vector3.zero; }
+        internal static void Reset() { down.Clear(); axes.Clear(); fingers.Clear(); mousePosition = Vector3.zero; }
     }
 
     public struct Touch

@@ -22,7 +22,6 @@ namespace UnityEngine
         {
             get { for (var t = transform; t != null; t = t.parent) { var r = t.gameObject.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
         }
-        public Bounds bounds { get { Box(out var min, out var max); return new Bounds((min + max) * 0.5f, max - min); } }
 
         // The shape's local box (center, size) before the transform; a unit box unless the shape says otherwise.
         internal virtual void Local(out Vector3 center, out Vector3 size) { center = Vector3.zero; size = Vector3.one; }

@@ -58,9 +58,7 @@ namespace UnityEngine
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
-        public Color GetColor(string propertyName) { return colors.TryGetValue(propertyName, out var c) ? c : default(Color); }
         public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-        public float GetFloat(string propertyName) { return floats.TryGetValue(propertyName, out var f) ? f : 0f; }
         public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
         // Property id 0 stands for the main texture.
         public void SetTexture(int nameID, Texture texture) { SetTexture(nameID == 0 ? "_MainTex" : "#" + nameID, texture); }
@@ -100,10 +98,7 @@ namespace UnityEngine
             pixels = new Color[width * height];
         }
 
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
         public void Apply() { }
 
         // Copies a screen rectangle to (destX, destY); nothing is drawn, so the screen reads as opaque black.
@@ -167,7 +162,6 @@ namespace UnityEngine
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
         public bool isOrthoGraphic;
         public int cullingMask = -1;
-        float? _aspect;
         Matrix4x4? _projection;
 
         // The first enabled camera tagged MainCamera.
@@ -175,8 +169,8 @@ namespace UnityEngine
         {
             get { foreach (var c in Physics.Scene<Camera>()) if (c.enabled && c.CompareTag("MainCamera")) return c; return null; }
         }
-        // Width over height of the screen unless set.
-        public float aspect { get { return _aspect ?? (float)Screen.width / Screen.height; } set { _aspect = value; } }
+        // Width over height of the screen.
+        public float aspect { get { return (float)Screen.width / Screen.height; } }
         // Built from the field of view (or orthographic size) unless set.
         public Matrix4x4 projectionMatrix
         {
@@ -191,7 +185,6 @@ namespace UnityEngine
             }
             set { _projection = value; }
         }
-        public void ResetProjectionMatrix() { _projection = null; }
 
         // Viewport x, y in 0..1 through the projection matrix; z is the distance in front of the camera.
         public Vector3 WorldToViewportPoint(Vector3 position)
@@ -217,10 +210,6 @@ namespace UnityEngine
             float det = a * d - b * c;
             var local = new Vector3((e * d - b * g) / det, (a * g - e * c) / det, position.z);
             return transform.position + transform.rotation * local;
-        }
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
         }
     }
 
