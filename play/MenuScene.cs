@@ -1,18 +1,12 @@
 // The `menu` scene: the objects, components and wiring the menu scripts expect, as the engine's inspector would load them.
 using System.Collections.Generic;
 using UnityEngine;
+using static Play.SceneKit;
 
 namespace Play
 {
 	public static class MenuScene
 	{
-		static readonly List<GameObject> roots = new List<GameObject>();
-
-		// Roots stay inactive while building, so Awake/OnEnable run once every field is set (as on a scene load).
-		static GameObject Root(string name) { var g = new GameObject(name); g.SetActive(false); roots.Add(g); return g; }
-		static GameObject Go(GameObject p, string name, bool active = true) { var g = new GameObject(name); g.transform.parent = p.transform; g.SetActive(active); return g; }
-		static T Add<T>(GameObject p, string name, bool active = true) where T : Component { return Go(p, name, active).AddComponent<T>(); }
-		static UILabel Label(GameObject p, string name, string text = "") { var l = Add<UILabel>(p, name); l.text = text; return l; }
 		static UILabel Caption(GameObject button) { return button.transform.Find("Label").GetComponent<UILabel>(); }
 		static GameObject Button(GameObject p, string name, string caption, params EventDelegate.Callback[] on)
 		{
@@ -21,16 +15,7 @@ namespace Play
 			if (caption != null) Label(b.gameObject, "Label", caption);
 			return b.gameObject;
 		}
-		static Texture2D Tex(string name) { return new Texture2D(1, 1) { name = name }; }
 		static T Tween<T>(GameObject g) where T : UITweener { var t = g.AddComponent<T>(); t.duration = 0.2f; t.enabled = false; return t; }
-		static MeshRenderer Renderer(GameObject g, int materials = 1)
-		{
-			var r = g.AddComponent<MeshRenderer>();
-			var m = new Material[materials];
-			for (int i = 0; i < materials; i++) m[i] = new Material(Shader.Find("Diffuse"));
-			r.materials = m;
-			return r;
-		}
 		// A popup that the back key closes through its button, and that hides itself with SetDisable.
 		// (Scripts that register their own escape button get no SimplePopup.)
 		static EnableDisableButtonScript Popup(GameObject p, string name, out GameObject close, string closeName = "Button ok", string caption = "OK", bool simple = true)
@@ -55,7 +40,7 @@ namespace Play
 
 		public static void Build()
 		{
-			roots.Clear();
+			Begin("menu");
 
 			// 3D side: the camera the track select flies, the surface for the track model, the garage car.
 			var rig = Root("Camera Rig");
@@ -69,17 +54,17 @@ namespace Play
 
 			var garage = Root("Garage");
 			var car = Go(garage, "Car");
-			var carRenderer = Renderer(car);
+			var carRenderer = Renderer(car, "paint");
 			car.AddComponent<RotateCarMenuScript>();
 			var wire = car.AddComponent<ChampionshipWireScript>();
 			wire.car_mesh_renderer = carRenderer;
 			wire.Rocket_luncher = Go(car, "Rocket Launcher");
-			wire.Rocket_luncher_mesh_renderer = Renderer(wire.Rocket_luncher);
+			wire.Rocket_luncher_mesh_renderer = Renderer(wire.Rocket_luncher, "rocket_luncher");
 			wire.Fake_rocket = Go(wire.Rocket_luncher, "Fake rocket");
 			wire.Fake_guidance_rocket = Go(wire.Rocket_luncher, "Fake guidance rocket");
 			wire.Mine_ejector = Go(car, "Mine Ejector");
-			wire.Static_mine_ejector_mesh_renderer = Renderer(wire.Mine_ejector);
-			wire.Rotated_mine_ejector_mesh_renderer = Renderer(Go(wire.Mine_ejector, "Rotated"), 2);
+			wire.Static_mine_ejector_mesh_renderer = Renderer(wire.Mine_ejector, "mine_ejector");
+			wire.Rotated_mine_ejector_mesh_renderer = Renderer(Go(wire.Mine_ejector, "Rotated"), "mine_ejector", "mine_ejector_inner");
 			wire.Fake_mine = Go(wire.Mine_ejector, "Fake mine");
 			wire.Fake_timer_mine = Go(wire.Mine_ejector, "Fake timer mine");
 			wire.Fake_enhanced_mine = Go(wire.Mine_ejector, "Fake enhanced mine");
@@ -114,7 +99,7 @@ namespace Play
 			var tracks = new MenuTrackScript[TrackScene.scene_names.Length];
 			for (int i = 0; i < tracks.Length; i++)
 			{
-				var t = tracks[i] = Engine.Prefab("Track " + (i + 1)).AddComponent<MenuTrackScript>();
+				var t = tracks[i] = Prefab("Track " + (i + 1)).AddComponent<MenuTrackScript>();
 				t.track_id = i + 1;
 				t.track_lenght = 0.6f + 0.2f * i;
 				t.scene_name = TrackScene.scene_names[i];
@@ -366,7 +351,7 @@ namespace Play
 			bg.ok_button = Button(gold, "Button ok", "OK", bg.OkButtonClicked, goldHide.SetDisable).GetComponent<UIButton>();
 
 			// Standings table; rows come from a prefab.
-			var row = Engine.Prefab("Points Table Row");
+			var row = Prefab("Points Table Row");
 			row.AddComponent<UITable>();
 			var rs = row.AddComponent<PointsTableRowScript>();
 			rs.position = Label(row, "Position");
@@ -416,7 +401,7 @@ namespace Play
 			mc.loading_splash_object = Go(ui, "Loading", false);
 			Label(Go(mc.loading_splash_object, "background"), "Label - tip");
 
-			foreach (var r in roots) r.SetActive(true);
+			End();
 		}
 	}
 }

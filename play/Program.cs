@@ -50,11 +50,15 @@ namespace Play
 		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 		// PATH: a root's name, then child names, split on '/'.
-		static GameObject Find(string path)
+		static Transform Lookup(string path)
 		{
 			var parts = path.Split('/', 2);
 			var root = Engine.Roots.Find(r => r.name == parts[0]);
-			var t = root == null ? null : parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+			return root == null ? null : parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+		}
+		static GameObject Find(string path)
+		{
+			var t = Lookup(path);
 			if (t == null) throw new ArgumentException("no object at " + path);
 			if (!t.gameObject.activeInHierarchy) throw new ArgumentException("not shown: " + path);
 			return t.gameObject;
@@ -78,7 +82,6 @@ namespace Play
 			if (line.Length == 0 || line[0] == '#') return;
 			var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			string rest = line.Substring(w[0].Length).Trim();
-			string head = w.Length > 2 ? string.Join(" ", w, 1, w.Length - 3) : "";
 			switch (w[0])
 			{
 				case "click": Find(rest).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); Frames(1); break;
@@ -89,12 +92,13 @@ namespace Play
 					{
 						if (k == 0) throw new ArgumentException("no object at " + rest);
 						var p = string.Join(" ", w, 1, k);
-						if (!Exists(p)) continue;
+						if (Lookup(p) == null) continue;
 						(Find(p).GetComponent<UIInput>() ?? throw new ArgumentException("no text input at " + p)).text = rest.Substring(p.Length).Trim();
 						break;
 					}
 					Frames(1); break;
 				case "drag":
+					string head = string.Join(" ", w, 1, Math.Max(w.Length - 3, 0));
 					var sv = NGUITools.FindInParents<UIScrollView>(Find(head)) ?? throw new ArgumentException("no scroll view holds " + head);
 					sv.MoveRelative(new Vector3(F(w[w.Length - 2]), F(w[w.Length - 1]), 0f));
 					sv.gameObject.GetComponentInChildren<UICenterOnChild>()?.Recenter();
@@ -122,8 +126,6 @@ namespace Play
 				default: throw new ArgumentException("unknown command " + w[0]);
 			}
 		}
-
-		static bool Exists(string path) { try { Find(path); return true; } catch (ArgumentException) { return false; } }
 
 		// Every shown label (or GUI text) with text, depth first in scene order.
 		static void Show(Transform t, TextWriter o)

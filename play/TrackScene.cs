@@ -1,8 +1,8 @@
 // The track scenes: a closed loop with its waypoints, the main object, the car prefabs and the race UI, as the engine's inspector would load them.
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Edelweiss.DecalSystem;
+using static Play.SceneKit;
 
 namespace Play
 {
@@ -14,23 +14,8 @@ namespace Play
 		const float HalfWidth = 10f, WpSpacing = 24f;
 		const int TrackLayer = 11, FinishLayer = 8, CarLayer = 9, TestLayer = 10, UILayer = 5;
 
-		static readonly List<GameObject> roots = new List<GameObject>(), prefabs = new List<GameObject>();
 		static float R, S;
 
-		// Roots stay inactive while building, so Awake/OnEnable run once every field is set (as on a scene load).
-		static GameObject Root(string name) { var g = new GameObject(name); g.SetActive(false); roots.Add(g); return g; }
-		static GameObject Prefab(string name) { var g = Engine.Prefab(name); prefabs.Add(g); return g; }
-		static GameObject Go(GameObject p, string name, float x = 0f, float y = 0f, float z = 0f, bool active = true)
-		{
-			var g = new GameObject(name);
-			g.transform.parent = p.transform;
-			g.transform.localPosition = new Vector3(x, y, z);
-			g.layer = p.layer;
-			g.SetActive(active);
-			return g;
-		}
-		static T Add<T>(GameObject p, string name, bool active = true) where T : Component { return Go(p, name, active: active).AddComponent<T>(); }
-		static UILabel Label(GameObject p, string name, string text = "", bool active = true) { var l = Add<UILabel>(p, name, active); l.text = text; return l; }
 		static UIButton Button(GameObject p, string name, string text, params EventDelegate.Callback[] on)
 		{
 			var b = Label(p, name, text).gameObject.AddComponent<UIButton>();
@@ -46,14 +31,6 @@ namespace Play
 			t.onRelease.Add(new EventDelegate(up));
 			return t.gameObject;
 		}
-		static MeshRenderer Renderer(GameObject g, params string[] materials)
-		{
-			var r = g.AddComponent<MeshRenderer>();
-			var m = new Material[materials.Length];
-			for (int i = 0; i < m.Length; i++) m[i] = new Material(Shader.Find("Diffuse")) { name = materials[i] };
-			r.materials = m;
-			return r;
-		}
 		static AudioSource Sound(GameObject g, string clip)
 		{
 			var a = g.AddComponent<AudioSource>();
@@ -61,12 +38,11 @@ namespace Play
 			a.clip = new AudioClip { name = clip, length = 1f };
 			return a;
 		}
-		static Texture2D Tex(string name) { return new Texture2D(1, 1) { name = name }; }
 		// A solid box from min to max that decals can land on: collider, mesh and renderer.
 		static GameObject Block(GameObject p, string name, Vector3 min, Vector3 max, string material = "concrete")
 		{
 			Vector3 center = (min + max) * 0.5f, size = max - min;
-			var g = Go(p, name, center.x, center.y, center.z);
+			var g = Go(p, name, true, center.x, center.y, center.z);
 			g.AddComponent<BoxCollider>().size = size;
 			g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name, vertices = new[] { size * -0.5f, size * 0.5f } };
 			Renderer(g, material);
@@ -95,9 +71,7 @@ namespace Play
 
 		public static void Build(string scene_name)
 		{
-			roots.Clear();
-			foreach (var p in prefabs) Object.Destroy(p);
-			prefabs.Clear();
+			Begin("track");
 			int track = System.Array.IndexOf(scene_names, scene_name);
 			float lap = layouts[track, 0], finish;
 			S = layouts[track, 1];
@@ -142,7 +116,7 @@ namespace Play
 			trigger.size = new Vector3(0.5f, 6f, 2f * HalfWidth + 2f);
 			trigger.isTrigger = true;
 			// The start line painted on the asphalt: a quad made with the decal tool, 2 m deep across the road, the lower half of its texture.
-			var paint = Go(line, "Start line paint", 0f, -0.99f, 0f).AddComponent<VeldaLin.Decals.qd_Decal>();
+			var paint = Go(line, "Start line paint", true, 0f, -0.99f, 0f).AddComponent<VeldaLin.Decals.qd_Decal>();
 			paint.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
 			paint.transform.localScale = new Vector3(2f, 2f * HalfWidth, 1f);
 			paint.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "Quad", vertices = new[] { new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f) }, normals = new[] { -Vector3.forward, -Vector3.forward, -Vector3.forward, -Vector3.forward } };
@@ -357,7 +331,7 @@ namespace Play
 				control.WheelFR = Add<CarWheel>(car, "WheelFR");
 				control.WheelRL = Add<CarWheel>(car, "WheelRL");
 				control.WheelRR = Add<CarWheel>(car, "WheelRR");
-				control.CenterOfMass = Go(car, "CenterOfMass", 0f, 0.5f, 0f).transform;
+				control.CenterOfMass = Go(car, "CenterOfMass", true, 0f, 0.5f, 0f).transform;
 				car.AddComponent<CarSettings>();
 				car.AddComponent<WeaponsStoreScript>();
 				var player = car.AddComponent<PlayerScript>();
@@ -376,11 +350,11 @@ namespace Play
 				shoot.rocket_prefab = rocket;
 				shoot.guidance_rocket_prefab = guided;
 				shoot.rocket_throw = Sound(car, "rocket_throw");
-				shoot.rocket_luncher = Go(body, "RocketLuncher", 0f, 1.2f, -0.5f, false);
+				shoot.rocket_luncher = Go(body, "RocketLuncher", false, 0f, 1.2f, -0.5f);
 				shoot.rocket_luncher_renderer = Renderer(shoot.rocket_luncher, "rocket_luncher");
-				shoot.fake_rocket = Go(shoot.rocket_luncher, "Fake rocket", 0f, 0.54f, 0f, false);
+				shoot.fake_rocket = Go(shoot.rocket_luncher, "Fake rocket", false, 0f, 0.54f);
 				Renderer(shoot.fake_rocket, "fake_rocket");
-				shoot.fake_rocket_position = Go(shoot.rocket_luncher, "Rocket position", 0f, 0.8f, 0.5f).transform;
+				shoot.fake_rocket_position = Go(shoot.rocket_luncher, "Rocket position", true, 0f, 0.8f, 0.5f).transform;
 				shoot.fake_rocket_material = new Material(Shader.Find("Diffuse")) { name = "rocket" };
 				shoot.fake_guidance_rocket_material = new Material(Shader.Find("Diffuse")) { name = "guidance_rocket" };
 				shoot.rocket_luncher_texture = Tex("rocket_luncher");
@@ -391,7 +365,7 @@ namespace Play
 				drop.timer_mine_prefab = timer_mine;
 				drop.enhanced_mine_prefab = enhanced_mine;
 				drop.mine_drop_audio_source = Sound(car, "mine_drop");
-				drop.mine_ejector = Go(body, "MineEjector", 0f, 0.3f, -2f, false);
+				drop.mine_ejector = Go(body, "MineEjector", false, 0f, 0.3f, -2f);
 				drop.Static_mine_ejector_mesh_renderer = Renderer(drop.mine_ejector, "mine_ejector");
 				var rotated = Go(drop.mine_ejector, "Rotated");
 				drop.Rotated_mine_ejector_mesh_renderer = Renderer(rotated, "mine_ejector", "mine_ejector_inner");
@@ -416,13 +390,13 @@ namespace Play
 					car.AddComponent<HumanScript>();
 					car.AddComponent<CarControlMapping>();
 					car.AddComponent<ControlPicker>();
-					var pivot = Go(car, "DriverFrontPivot", 0f, 0f, 0f, false);
+					var pivot = Go(car, "DriverFrontPivot", false);
 					player.main_camera = Add<Camera>(pivot, "Main Camera");
 					player.main_camera.gameObject.tag = "MainCamera";
 					player.main_camera.transform.localPosition = new Vector3(0f, 2.5f, -6f);
 					player.main_camera.transform.localRotation = Quaternion.Euler(10f, 0f, 0f);
 					player.main_camera.gameObject.AddComponent<AudioListener>();
-					var mirror = Go(car, "Mirror Camera", 0f, 1.2f, 0.3f, false);
+					var mirror = Go(car, "Mirror Camera", false, 0f, 1.2f, 0.3f);
 					mirror.AddComponent<Camera>();
 					mirror.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 					mirror.AddComponent<MirrorCameraScript>();
@@ -437,7 +411,7 @@ namespace Play
 					shadow.pos_correction = new Vector3(0f, 0f, 0.2f);
 					var follow = car.AddComponent<UpdateDecalShadowScript>();
 					follow.car = car.transform;
-					follow.projektor = Go(car, "Shadow projector", 0f, 5f, 0f).transform;
+					follow.projektor = Go(car, "Shadow projector", true, 0f, 5f).transform;
 					follow.projektor.localRotation = Quaternion.Euler(90f, 0f, 0f);
 				}
 				else
@@ -453,7 +427,7 @@ namespace Play
 			main_script.player_car_prefab = cars[0];
 			main_script.bot_car_prefab = cars[1];
 
-			foreach (var r in roots) r.SetActive(true);
+			End();
 		}
 
 		// A weapon button of the HUD: its icon, its count label (shown for a moment after use) and its ammunition bar.
@@ -470,7 +444,7 @@ namespace Play
 
 		static GameObject Flame(GameObject body, string name, float x)
 		{
-			var g = Go(body, name, x, 0.4f, -2.2f);
+			var g = Go(body, name, true, x, 0.4f, -2.2f);
 			g.AddComponent<ParticleSystem>().playOnAwake = false;
 			Add<Light>(g, "Light", false);
 			return g;

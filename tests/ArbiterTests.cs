@@ -1,14 +1,14 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // The race referee's rules, on a started quick race.
 public class ArbiterTests
 {
 	static ArbiterScript Race()
 	{
-		Game.Boot();
-		Game.StartQuickRace();
+		StartQuickRace();
 		return ArbiterScript.arbiter_script;
 	}
 
@@ -19,7 +19,7 @@ public class ArbiterTests
 	{
 		var a = Race();
 		PlayerScript ahead = Bot(a, 0), behind = Bot(a, 1);
-		var wps = GameObject.FindWithTag("track_data").GetComponent<TrackDataScript>().waypoints;
+		var wps = Waypoints;
 		ahead.arbiter_lap_count = 1;
 		ahead.transform.position = wps[1].position;
 		ahead.next_arbiter_wp = wps[2];
@@ -35,13 +35,12 @@ public class ArbiterTests
 	public void Weapons_stay_locked_until_the_first_lap_is_done()
 	{
 		var a = Race();
-		var human = MainObjectScript.m_script.human_player;
-		Game.Do("wait 1");
-		Assert.False(human.weapons_free);
-		a.LapDone(human);
-		Assert.True(human.weapons_free);
-		Assert.Equal(1, human.arbiter_lap_count);
-		Assert.False(human.arbiter_race_finished);
+		Do("wait 1");
+		Assert.False(Human.weapons_free);
+		a.LapDone(Human);
+		Assert.True(Human.weapons_free);
+		Assert.Equal(1, Human.arbiter_lap_count);
+		Assert.False(Human.arbiter_race_finished);
 	}
 
 	[Theory]
@@ -50,12 +49,11 @@ public class ArbiterTests
 	public void The_best_lap_reward_goes_only_with_the_best_lap_of_the_race(bool human_best, string reward)
 	{
 		var a = Race();
-		var human = MainObjectScript.m_script.human_player;
-		Game.Do("wait 1");
+		Do("wait 1");
 		Bot(a, 0).best_lap = human_best ? 25f : 0.5f;
-		human.arbiter_lap_count = a.lap_count - 1;
-		a.LapDone(human);
-		Assert.True(human.arbiter_race_finished);
-		Assert.Contains("Reward/Best lap value: " + reward + "\n", Game.Show());
+		Human.arbiter_lap_count = a.lap_count - 1;
+		a.LapDone(Human);
+		Assert.True(Human.arbiter_race_finished);
+		Assert.Contains("Reward/Best lap value: " + reward + "\n", Show());
 	}
 }

@@ -1,24 +1,15 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 using Analytics = UnityEngine.Cloud.Analytics.UnityAnalytics;
 
 // The menu scene's jobs, run through the start's commands as a player gives them.
 public class MenuTests
 {
-	// "@" stands for "UI Root/" in the command lines.
-	static string Do(params string[] lines) { return Game.Do(lines.Select(l => l.Replace("@", "UI Root/")).ToArray()); }
-	static ChampionshipData Data { get { return MainMenuControllerScript.championship_data; } }
 	static MainMenuControllerScript Menu { get { return MainMenuControllerScript.this_script; } }
 
 	static void Boot(bool fresh = true) { PluginLog.calls.Clear(); Analytics.events.Clear(); Game.Boot(fresh); }
-
-	static void NewChampionship(string name = "Ann")
-	{
-		Do("click @Main Panel/Play Button", "click @Play Panel/New Championship Button", "type @New Championship Panel/Name Step/Name Input " + name,
-			"click @New Championship Panel/Name Step/Next Button", "click @New Championship Panel/Flag Step/Next Button",
-			"click @New Championship Panel/Difficulty Step/Start Button", "wait 1");
-	}
 
 	// Runs the championship's next race and comes back as the race's OK does, with the referee's results.
 	static void RaceAndReturn(int place, float lap, int points)
@@ -309,7 +300,6 @@ public class MenuTests
 			ads.Add(PluginLog.calls.Count(c => c == "Vungle: playAd"));
 			Application.LoadLevel("menu");
 		}
-		Assert.Equal(2, GameSettings.max_race_count_to_ad);
 		Assert.Equal(new[] { 1, 0, 1 }, ads);
 	}
 

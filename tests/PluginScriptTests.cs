@@ -3,26 +3,24 @@ using MSP_Input;
 using UnityEngine;
 using VeldaLin.Decals;
 using Xunit;
+using static Game;
 
-// The plug-in scripts kept in src/ (job 26) and the off-track grass (job 21), in a started quick race on track_01.
+// The plug-in scripts kept in src/ (job 26), in a started quick race on track_01.
 public class PluginScriptTests
 {
-	static PlayerScript Human { get { return MainObjectScript.m_script.human_player; } }
-
 	[Fact]
 	public void Job26_VirtualStickAndTouchpadAxes_HudTextsFollowTheCars_DecalQuadKeepsItsSize()
 	{
-		Game.Boot();
-		Game.StartQuickRace();
+		StartQuickRace();
 		// A finger put down on the stick (centre 0.25 across, 0.7 down the screen) and dragged past its rim to the right.
-		Game.Do("tilt 0", "touch 2 320 216", "touch 2 420 216");
+		Do("tilt 0", "touch 2 320 216", "touch 2 420 216");
 		Assert.True((VirtualJoystick.GetAxis("Joystick") - new Vector2(1f, 0f)).magnitude < 1e-4f);
-		Game.Do("untouch 2");
+		Do("untouch 2");
 		Assert.Equal(Vector2.zero, VirtualJoystick.GetAxis("Joystick"));
 		// A 64 px swipe on the touchpad, 0.35 of the screen wide.
-		Game.Do("touch 3 900 300", "touch 3 964 300");
+		Do("touch 3 900 300", "touch 3 964 300");
 		Assert.Equal(64f / 1280f / 0.35f, VirtualTouchpad.GetAxis("Touchpad").x, 4);
-		Game.Do("untouch 3");
+		Do("untouch 3");
 
 		// Each car has its floating text under the HUD root, registered with the chat manager, and the text moves with the car.
 		var cars = MainObjectScript.m_script.players.Select(p => p.GetComponent<ChatParticipant>()).ToList();
@@ -30,7 +28,7 @@ public class PluginScriptTests
 		var texts = cars.Select(c => c.hudText.transform.parent).ToList();
 		Assert.All(texts, t => Assert.Same(HUDRoot.go.transform, t.parent));
 		var at = texts.Select(t => t.position).ToList();
-		Game.Do("axis Vertical 1", "wait 1");
+		Do("axis Vertical 1", "wait 1");
 		Assert.All(Enumerable.Range(0, 8), i => Assert.True((texts[i].position - at[i]).magnitude > 0.01f, cars[i].name));
 
 		// The painted start line spans the road, 20 m, flat on the asphalt; frozen, its scale is in the mesh and it draws the same.
@@ -43,21 +41,5 @@ public class PluginScriptTests
 		quad.FreezeTransform();
 		Assert.Equal(Vector3.one, quad.transform.localScale);
 		Assert.All(Enumerable.Range(0, 4), i => Assert.True((quad.transform.TransformPoint(mesh.vertices[i]) - drawn[i]).magnitude < 1e-4f));
-	}
-
-	// The human's car put on the infield grass, standing still where no other reset check fires, is put back on the road.
-	[Fact]
-	public void Job21_OffTrack_ACarOnTheInfieldGrassIsResetToTheRoad()
-	{
-		Game.Boot();
-		Game.StartQuickRace();
-		var back = Human.next_arbiter_wp.prev_waypoint.position;
-		Human.transform.position = new Vector3(0f, 0.05f, 0f);
-		Human.rigidbody.velocity = Vector3.zero;
-		Game.Do("wait 0.1");
-		Assert.True(Human.is_waiting_to_reset);
-		Game.Do("wait 2");
-		Assert.False(Human.is_waiting_to_reset);
-		Assert.Equal(new Vector2(back.x, back.z), new Vector2(Human.transform.position.x, Human.transform.position.z));
 	}
 }

@@ -4,19 +4,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Edelweiss.DecalSystem;
+using static Game;
 using Analytics = UnityEngine.Cloud.Analytics.UnityAnalytics;
 
 // The track scenes' jobs (12-25), run through the start's commands as a player gives them. Job 20 (HUD) is checked
 // within the others: speed (14), position, weapons-free and lap-record labels (13), rival tags (12), counts (16), rocket alert (17), lap timer (13).
 public class RaceTests
 {
-	// "@" stands for "UI Root/", "#" for the quick race equipment popup in the command lines.
-	static string Do(params string[] lines) { return Game.Do(lines.Select(l => l.Replace("#", "@Quick Race Panel/Equipment Popup/").Replace("@", "UI Root/")).ToArray()); }
-	static ChampionshipData Data { get { return MainMenuControllerScript.championship_data; } }
-	static PlayerScript Human { get { return MainObjectScript.m_script.human_player; } }
-	static List<PlayerScript> Bots { get { return MainObjectScript.m_script.players.Where(p => !p.is_human).ToList(); } }
 	static CarControl Car(PlayerScript p) { return p.GetComponent<CarControl>(); }
-	static List<TrackWaypoint> Waypoints { get { return GameObject.FindWithTag("track_data").GetComponent<TrackDataScript>().waypoints; } }
 	static List<DS_Decals> Scorches() { return Engine.Roots.Select(r => r.GetComponent<DS_Decals>()).Where(d => d != null).ToList(); }
 
 	// Runs frames until the condition holds or the time is up.
@@ -26,30 +21,11 @@ public class RaceTests
 		return done();
 	}
 
-	const string Tap = "click @Loading panel/Tap label";
-
-	// From the menu, after the given set-up clicks, to a quick race waiting for the tap.
-	static void QuickRace(params string[] setup)
-	{
-		Game.Boot();
-		Do("click @Main Panel/Play Button", "click @Play Panel/Quick Race Button");
-		Do(setup.Select(c => "click " + c).ToArray());
-		Do("click @Quick Race Panel/Button race", "wait 3.5");
-	}
-
-	// A new easy championship, left on its panel.
-	static void Championship()
-	{
-		Game.Boot();
-		Do("click @Main Panel/Play Button", "click @Play Panel/New Championship Button", "type @New Championship Panel/Name Step/Name Input Ann",
-			"click @New Championship Panel/Name Step/Next Button", "click @New Championship Panel/Flag Step/Next Button",
-			"click @New Championship Panel/Difficulty Step/Start Button", "wait 1");
-	}
-
 	[Fact]
 	public void Job12_SetUp_GridByPointsLoadoutPaintRivalTagsAndTapToStart()
 	{
-		Championship();
+		Boot();
+		NewChampionship();
 		Data.points = 30;
 		Data.opponents_list[0].Points = 50;
 		Data.Has_rocket_luncher = Data.Installed_rocket_luncher = true;
@@ -180,7 +156,7 @@ public class RaceTests
 	[InlineData(3f, 3f, 6, 90f, 1f)]
 	public void BypassCar_SwitchesSideOnlyAwayFromTheSteerPoint(float fwd, float lat, int wp, float heading, float steer)
 	{
-		Game.Boot();
+		Boot();
 		GameSettings.UnlockTrack(3);
 		Do("click @Main Panel/Play Button", "click @Play Panel/Quick Race Button", "click @Quick Race Panel/Button left", "click @Quick Race Panel/Button race", "wait 1");
 		Assert.Equal("track_03", Application.loadedLevelName);
@@ -257,7 +233,8 @@ public class RaceTests
 	[Fact]
 	public void Job17_AiWeapons_RivalsUseNitroJumpsRocketsAndMines_RocketAlertShown()
 	{
-		Championship();
+		Boot();
+		NewChampionship();
 		// Track 3 (straights) on hard, where rivals fire and drop most readily; five carry mines, two jumps, all rockets and nitro.
 		Data.current_race_track = 2;
 		Data.difficulty = 2;
@@ -331,6 +308,21 @@ public class RaceTests
 		Human.transform.position = wp + Vector3.down * 300f;
 		Do("wait 0.1");
 		Assert.True(Human.transform.position.y > -1f);
+	}
+
+	// The human's car put on the infield grass, standing still where no other reset check fires, is put back on the road.
+	[Fact]
+	public void Job21_OffTrack_ACarOnTheInfieldGrassIsResetToTheRoad()
+	{
+		StartQuickRace();
+		var back = Human.next_arbiter_wp.prev_waypoint.position;
+		Human.transform.position = new Vector3(0f, 0.05f, 0f);
+		Human.rigidbody.velocity = Vector3.zero;
+		Do("wait 0.1");
+		Assert.True(Human.is_waiting_to_reset);
+		Do("wait 2");
+		Assert.False(Human.is_waiting_to_reset);
+		Assert.Equal(new Vector2(back.x, back.z), new Vector2(Human.transform.position.x, Human.transform.position.z));
 	}
 
 	[Fact]

@@ -1,21 +1,27 @@
 // Small working replacement for the NGUI library: grids, tables, scroll views and centring on a child.
 using UnityEngine;
 
-// Lays out active children in hierarchy order; it repositions at start and whenever it is enabled again (repositionNow).
-public class UIGrid : MonoBehaviour
+// The grid's and table's base: they reposition at start and whenever enabled again (repositionNow).
+public abstract class UIWidgetContainer : MonoBehaviour
+{
+	public bool repositionNow { set { if (value) enabled = true; } }
+
+	void Start() { Reposition(); enabled = false; }
+	void Update() { Reposition(); enabled = false; }
+	public abstract void Reposition();
+}
+
+// Lays out active children in hierarchy order.
+public class UIGrid : UIWidgetContainer
 {
 	public enum Arrangement { Horizontal, Vertical }
 
 	public Arrangement arrangement;
 	public float cellWidth = 200f, cellHeight = 200f;
 
-	public bool repositionNow { set { if (value) enabled = true; } }
-
-	void Start() { Reposition(); enabled = false; }
-	void Update() { Reposition(); enabled = false; }
 
 	// Horizontal: left to right in one row; Vertical: top to bottom in one column.
-	public void Reposition()
+	public override void Reposition()
 	{
 		int i = 0;
 		foreach (Transform t in transform)
@@ -30,16 +36,12 @@ public class UIGrid : MonoBehaviour
 }
 
 // Lays out active children by their widget sizes, left to right, `columns` per row (0: one row).
-public class UITable : MonoBehaviour
+public class UITable : UIWidgetContainer
 {
 	public int columns;
 
-	public bool repositionNow { set { if (value) enabled = true; } }
 
-	void Start() { Reposition(); enabled = false; }
-	void Update() { Reposition(); enabled = false; }
-
-	public void Reposition()
+	public override void Reposition()
 	{
 		float x = 0f, y = 0f, rowHeight = 0f;
 		int col = 0;
