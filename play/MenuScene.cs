@@ -140,9 +140,10 @@ namespace Play
 			Tween<TweenScale>(play);
 			var playHide = play.AddComponent<EnableDisableButtonScript>();
 			Button(play, "back button", "Back", playHide.SetDisable, nav.ShowMainStage);
-			Button(play, "New Championship Button", "New championship", nav.NewChampionshipButtonClicked);
-			nav.ContinueChampionshipButton = Button(play, "Continue Championship Button", "Continue championship", mc.ContinueChampionshipButtonClicked).GetComponent<UIButton>();
-			Button(play, "Quick Race Button", "Quick race", mc.CreateChampionshipDataForQuickRace, nav.ShowQuickRaceStage);
+			// Each leaves the Play panel; the stages' back buttons (and a failed continue) show it again.
+			Button(play, "New Championship Button", "New championship", playHide.SetDisable, nav.NewChampionshipButtonClicked);
+			nav.ContinueChampionshipButton = Button(play, "Continue Championship Button", "Continue championship", playHide.SetDisable, mc.ContinueChampionshipButtonClicked).GetComponent<UIButton>();
+			Button(play, "Quick Race Button", "Quick race", playHide.SetDisable, mc.CreateChampionshipDataForQuickRace, nav.ShowQuickRaceStage);
 
 			// New championship: name, then flag, then difficulty.
 			var newc = nav.new_championship_stage = Go(ui, "New Championship Panel", false);
@@ -303,7 +304,8 @@ namespace Play
 			Label(mc.popup_warning = Popup(ui, "Popup warning", out _).gameObject, "Label", "No saved championship to continue");
 			var unlocked = mc.popup_track_unlocked = Popup(ui, "Popup track unlocked", out _).gameObject;
 			Label(unlocked, "Title - label");
-			var confirm = nav.popup_confirm = Popup(ui, "Popup confirm", out _, "Button no", "No").gameObject;
+			var confirm = nav.popup_confirm = Popup(ui, "Popup confirm", out var keep, "Button no", "No").gameObject;
+			keep.GetComponent<UIButton>().onClick.Add(new EventDelegate(nav.ShowPlayStage));
 			Label(confirm, "Label", "Start a new championship? The saved one will be lost.");
 			Button(confirm, "Button yes", "Yes", nav.NewChampionshipConfirmOKPressed, confirm.GetComponent<EnableDisableButtonScript>().SetDisable);
 
