@@ -55,7 +55,7 @@ public class ArbiterScript : MonoBehaviour {
 	public float LapProgress (PlayerScript p)
 	{
 		float progress = p.next_arbiter_wp.dist_to_finish_line - (p.next_arbiter_wp.position - p.transform.position).magnitude;
-		if (progress < 0f) progress += TrackDataScript.track_lenght_from_wp;
+		if (progress < 0f && p.arbiter_lap_enabled) progress += TrackDataScript.track_lenght_from_wp;
 		return progress;
 	}
 	////////////////////////////////////////////////////////
@@ -213,7 +213,7 @@ public class ArbiterScript : MonoBehaviour {
 			data.stats_cash_earned += total_v;
 			data.points += GameSettings.race_points[place - 1];
 			if (place == 1) data.wins++;
-			data.current_race_pos = place;
+			data.current_race_pos = place - 1;
 			data.current_race_track_finished = data.current_race_track;
 			data.stats_rockets_fired += human.rocket_shoot_script.rockets_fired_count;
 			data.stats_mines_droped += human.mine_drop_script.mines_dropped_count;

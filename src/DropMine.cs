@@ -99,6 +99,7 @@ public class DropMine : Task {
 		
 		foreach(Enemy enemy in this.ai.player_script.enemies){
 			float d = (enemy.enemy_player_script.transform.position - this.ai.transform.position).sqrMagnitude;
+			enemy.distance = d;
 			
 			if(d > this.min_dist_sqr && d < this.max_dist_sqr && enemy.visible){
 				// An enemy counts as behind when its angle lies beyond plus or minus

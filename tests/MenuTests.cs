@@ -11,17 +11,18 @@ public class MenuTests
 
 	static void Boot(bool fresh = true) { PluginLog.calls.Clear(); Analytics.events.Clear(); Game.Boot(fresh); }
 
-	// Runs the championship's next race and comes back as the race's OK does, with the referee's results.
-	static void RaceAndReturn(int place, float lap, int points)
+	// Runs the championship's next race and ends it through the referee with the human's last lap, the given
+	// number of rivals already home, then comes back as the results' OK does.
+	static void RaceAndReturn(int place, float lap)
 	{
-		Do("click @Championship Panel/Button next", "click @Track Select Panel/Button race");
+		Do("click @Championship Panel/Button next", "click @Track Select Panel/Button race", "wait 3.5", Tap);
 		Assert.Equal(Play.TrackScene.scene_names[Data.current_race_track], Application.loadedLevelName);
-		Data.current_race_track_finished = Data.current_race_track;
-		Data.current_race_pos = place;
-		Data.current_track_lap_record = lap;
-		Data.points += points;
-		Application.LoadLevel("menu");
-		Do("wait 1");
+		foreach (var b in Bots.Take(place - 1)) b.arbiter_race_finished = true;
+		var a = ArbiterScript.arbiter_script;
+		Human.arbiter_lap_count = a.lap_count - 1;
+		Human.arbiter_lap_time_start = Time.time - lap;
+		a.LapDone(Human);
+		Do("click @Race results/Button ok", "wait 1");
 	}
 
 	[Fact]
@@ -318,21 +319,25 @@ public class MenuTests
 	{
 		Boot();
 		NewChampionship();
-		RaceAndReturn(3, 70f, 10);
+		Data.difficulty = 1;
+		RaceAndReturn(1, 70f);
 		Assert.Equal(70f, ES2.LoadDictionary<int, float>("GameSettings_track_records")[1]);
 		Assert.Equal(1, ES2.Load<int>("ChampionshipData_current_race_track"));
 		Assert.DoesNotContain("Popup track unlocked", Do("show"));
-		RaceAndReturn(1, 80f, 18);
+		// Track 2 asks for the top three, track 3 for a win on medium.
+		RaceAndReturn(3, 80f);
 		var s = Do("show");
 		Assert.Contains("Popup track unlocked/Title - label: Congratulations!!! You have unlocked track 2 in quick race mode", s);
 		Assert.Equal(new[] { 2 }, ES2.LoadList<int>("GameSettings_unlocked_tracks"));
 		s = Do("click @Popup track unlocked/Button ok", "click @Championship Panel/Button next", "show");
 		Assert.Contains("Track Select Panel/Title: TRACK 3", s);
 		Do("click @Track Select Panel/Button back");
-		RaceAndReturn(0, 90f, 25);
+		RaceAndReturn(1, 90f);
 		s = Do("show");
+		Assert.Contains("Popup track unlocked/Title - label: Congratulations!!! You have unlocked track 3 in quick race mode", s);
+		Assert.Equal(new[] { 2, 3 }, ES2.LoadList<int>("GameSettings_unlocked_tracks"));
 		Assert.Contains("Championship End Panel/Message: Congratulations! You have won the championship!", s);
-		Assert.Contains("Championship End Panel/Difficulty: Easy", s);
+		Assert.Contains("Championship End Panel/Difficulty: Medium", s);
 		Assert.NotNull(GameObject.Find("Championship End Panel/First place"));
 		Assert.False(ES2.Exists("ChampionshipData"));
 		Do("click @Championship End Panel/Background bottom/Button share", "wait 0.1");

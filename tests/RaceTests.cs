@@ -76,7 +76,7 @@ public class RaceTests
 		Assert.Contains("Reward/Place value: 40000", s);
 		Assert.Contains("Reward/Total value: 60000", s);
 		Assert.All(Bots, b => Assert.True(b.arbiter_race_finished && b.arbiter_race_finish_time > Human.arbiter_race_finish_time));
-		Assert.Equal((cash + 60000, 25, 1, 1, 0), (Data.cash, Data.points, Data.wins, Data.current_race_pos, Data.current_race_track_finished));
+		Assert.Equal((cash + 60000, 25, 1, 0, 0), (Data.cash, Data.points, Data.wins, Data.current_race_pos, Data.current_race_track_finished));
 		Assert.Equal(18 + 12 + 10 + 8 + 5 + 2, Data.opponents_list.Sum(o => o.Points));
 		float best = Human.best_lap;
 		Assert.Equal(best, Data.current_track_lap_record);
