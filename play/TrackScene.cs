@@ -105,7 +105,7 @@ namespace Play
 
 			// Grass in the middle of the infield, on the default layer, well away from the road: a car that lands on it is reset.
 			float h = rin / 2f;
-			Block(Root("Grass"), "Infield grass", new Vector3(-S / 2f - h, -0.5f, -h), new Vector3(S / 2f + h, 0.2f, h), "grass").AddComponent<SurfaceScript>();
+			Block(Root("Grass"), "Infield grass", new Vector3(-S / 2f - h, -0.5f, -h), new Vector3(S / 2f + h, 0.5f, h), "grass").AddComponent<SurfaceScript>();
 
 			// The finish line across the start straight, a trigger on its own layer.
 			var line = Root("Finish line");
@@ -325,7 +325,8 @@ namespace Play
 				car.layer = CarLayer;
 				car.AddComponent<Rigidbody>().mass = 1000f;
 				car.AddComponent<BoxCollider>().size = test_collider.GetComponent<BoxCollider>().size;
-				car.GetComponent<BoxCollider>().center = new Vector3(0f, 0.7f, 0f);
+				// Clear of the road by 0.3 m, above a mine's blast point.
+				car.GetComponent<BoxCollider>().center = new Vector3(0f, 0.9f, 0f);
 				var control = car.AddComponent<CarControl>();
 				control.WheelFL = Add<CarWheel>(car, "WheelFL");
 				control.WheelFR = Add<CarWheel>(car, "WheelFR");

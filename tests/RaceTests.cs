@@ -230,6 +230,26 @@ public class RaceTests
 		Assert.True(Human.transform.Find("Mirror Camera").GetComponent<Camera>().projectionMatrix.m00 < 0f);
 	}
 
+	// Issue 12: a car driven onto a mine takes its blast, lands back on its wheels and lays its next mine.
+	[Fact]
+	public void Mines_ACarOverAMineIsBlownUp_ThenLaysItsNextMineOnTheRoad()
+	{
+		QuickRace("@Quick Race Panel/Bottom Menu/Equipment Button", "#Back/mine_dropper", "#Button ok");
+		Do(Tap);
+		ArbiterScript.arbiter_script.LapDone(Human);
+		Do("click @HUD/Back button");
+		Assert.True(Until(() => GameObject.Find("Mine(Clone)") != null, 2));
+		// Moved before it arms to 4 m ahead of the car, which then drives over it.
+		GameObject.Find("Mine(Clone)").transform.position += Human.transform.forward * 6f;
+		float top = 0f;
+		Do("axis Vertical 1");
+		Assert.True(Until(() => (top = Mathf.Max(top, Human.transform.position.y)) > 0.15f && GameObject.Find("Mine(Clone)") == null, 4), "car rose to " + top);
+		Do("axis Vertical 0", "axis Jump 1");
+		Assert.True(Until(() => Car(Human).WheelFL.m_grounded && Human.rigidbody.velocity.magnitude < 1f, 10));
+		Do("click @HUD/Back button");
+		Assert.True(Until(() => GameObject.Find("Mine(Clone)") != null, 2));
+	}
+
 	[Fact]
 	public void Job17_AiWeapons_RivalsUseNitroJumpsRocketsAndMines_RocketAlertShown()
 	{

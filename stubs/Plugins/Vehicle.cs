@@ -64,8 +64,12 @@ public class CarControl : MonoBehaviour
         float yaw = steerInput * vf / 12f;
         Quaternion turn = Quaternion.AngleAxis(yaw * dt * Mathf.Rad2Deg, Vector3.up);
         rb.velocity = turn * (f * vf + r * vs) + Vector3.up * v.y;
-        // The rigidbody turns the car by its angular velocity; roll and pitch spin dies out on the ground.
-        Vector3 av = rb.angularVelocity * 0.9f;
+        // On the ground the car stands on its wheels, heading kept; one rolled past 75 degrees is left for PlayerScript to reset,
+        // its roll and pitch spin dying out.
+        bool upright = Vector3.Angle(transform.up, Vector3.up) < 75f;
+        if (upright) transform.rotation = Quaternion.LookRotation(f);
+        // The rigidbody turns the car by its angular velocity.
+        Vector3 av = upright ? Vector3.zero : rb.angularVelocity * 0.9f;
         av.y = yaw;
         rb.angularVelocity = av;
     }

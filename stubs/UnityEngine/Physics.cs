@@ -269,12 +269,14 @@ namespace UnityEngine
                     if (touching.Contains((a, b)) || touching.Contains((b, a))) continue;
                     if (a.isTrigger || b.isTrigger) { Send(a, ra, "OnTriggerEnter", b); Send(b, rb, "OnTriggerEnter", a); continue; }
                     if ((ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
-                    // Contact at the middle of the overlap; the normal leaves the other box along the axis of least overlap.
+                    // Contact at the middle of the overlap; the normal leaves the other box through the face crossed in the last step:
+                    // the axis of least overlap over the relative speed along it (of least overlap when at rest).
                     Vector3 lo = new Vector3(Mathf.Max(min[i].x, min[j].x), Mathf.Max(min[i].y, min[j].y), Mathf.Max(min[i].z, min[j].z));
                     Vector3 hi = new Vector3(Mathf.Min(max[i].x, max[j].x), Mathf.Min(max[i].y, max[j].y), Mathf.Min(max[i].z, max[j].z));
-                    Vector3 o = hi - lo, dc = (min[i] + max[i] - min[j] - max[j]) * 0.5f, n = Vector3.zero;
-                    if (o.x <= o.y && o.x <= o.z) n.x = Mathf.Sign(dc.x); else if (o.y <= o.z) n.y = Mathf.Sign(dc.y); else n.z = Mathf.Sign(dc.z);
                     Vector3 p = (lo + hi) * 0.5f, va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
+                    Vector3 o = hi - lo, dc = (min[i] + max[i] - min[j] - max[j]) * 0.5f, n = Vector3.zero, s = va - vb;
+                    o = new Vector3(o.x / (Mathf.Abs(s.x) + 1e-3f), o.y / (Mathf.Abs(s.y) + 1e-3f), o.z / (Mathf.Abs(s.z) + 1e-3f));
+                    if (o.x <= o.y && o.x <= o.z) n.x = Mathf.Sign(dc.x); else if (o.y <= o.z) n.y = Mathf.Sign(dc.y); else n.z = Mathf.Sign(dc.z);
                     Send(a, ra, "OnCollisionEnter", new Collision { collider = b, rigidbody = rb, relativeVelocity = va - vb, contacts = new[] { new ContactPoint { point = p, normal = n } } });
                     Send(b, rb, "OnCollisionEnter", new Collision { collider = a, rigidbody = ra, relativeVelocity = vb - va, contacts = new[] { new ContactPoint { point = p, normal = -n } } });
                 }
