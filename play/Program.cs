@@ -50,7 +50,7 @@ namespace Play
 		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 		// PATH: a root's name, then child names, split on '/'.
-		static Transform Lookup(string path)
+		public static Transform Lookup(string path)
 		{
 			var parts = path.Split('/', 2);
 			var root = Engine.Roots.Find(r => r.name == parts[0]);

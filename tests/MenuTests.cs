@@ -143,7 +143,7 @@ public class MenuTests
 		var s = Do("click @Championship Panel/Bottom Menu/Rocket Launcher", "click @Popup buy item/Button ok", "click @Popup buy item/Button install", "show");
 		Assert.Contains("Rocket Launcher/Installed: INSTALLED", s);
 		Assert.Equal("Has_rocket_luncher", Data.Front_equipment_slot);
-		Assert.NotNull(GameObject.Find("Garage/Car/Rocket Launcher"));
+		Assert.NotNull(Shown("Garage/Car/Rocket Launcher"));
 		Do("click @Championship Panel/Bottom Menu/Rockets", "click @Popup buy item/Count/Button plus", "click @Popup buy item/Count/Button plus");
 		Assert.Contains("Popup buy item/Price: $1500", Do("show"));
 		s = Do("click @Popup buy item/Button ok", "wait 1", "click @Championship Panel/Bottom Menu/Engine", "click @Popup buy item/Button ok", "wait 1", "show");
@@ -151,7 +151,7 @@ public class MenuTests
 		Assert.Contains("Rockets/Count: 3", s);
 		Assert.Contains("Engine/Title: ENGINE MK2", s);
 		Assert.Equal((3, 1), (Data.Rockets, Data.Engine_upgrades));
-		Assert.NotNull(GameObject.Find("Rocket Launcher/Fake rocket"));
+		Assert.NotNull(Shown("Garage/Car/Rocket Launcher/Fake rocket"));
 		Do("click @Championship Panel/Bottom Menu/Paint Button");
 		Assert.Equal("paint_red", Data.color);
 		Assert.Equal("paint_red", Menu.car_mesh_renderer.materials[0].mainTexture.name);
@@ -338,7 +338,7 @@ public class MenuTests
 		Assert.Equal(new[] { 2, 3 }, ES2.LoadList<int>("GameSettings_unlocked_tracks"));
 		Assert.Contains("Championship End Panel/Message: Congratulations! You have won the championship!", s);
 		Assert.Contains("Championship End Panel/Difficulty: Medium", s);
-		Assert.NotNull(GameObject.Find("Championship End Panel/First place"));
+		Assert.NotNull(Shown("@Championship End Panel/First place"));
 		Assert.False(ES2.Exists("ChampionshipData"));
 		Do("click @Championship End Panel/Background bottom/Button share", "wait 0.1");
 		Assert.Contains(PluginLog.calls, c => c.StartsWith("Share: ") && c.Contains("Hi, these are my final"));

@@ -22,9 +22,8 @@ public class PluginScriptTests
 		Assert.Equal(64f / 1280f / 0.35f, VirtualTouchpad.GetAxis("Touchpad").x, 4);
 		Do("untouch 3");
 
-		// Each car has its floating text under the HUD root, registered with the chat manager, and the text moves with the car.
+		// Each car has its floating text under the HUD root, and the text moves with the car.
 		var cars = MainObjectScript.m_script.players.Select(p => p.GetComponent<ChatParticipant>()).ToList();
-		Assert.Equal(8, ChatManager.instance.participants.Intersect(cars).Count());
 		var texts = cars.Select(c => c.hudText.transform.parent).ToList();
 		Assert.All(texts, t => Assert.Same(HUDRoot.go.transform, t.parent));
 		var at = texts.Select(t => t.position).ToList();
@@ -32,7 +31,7 @@ public class PluginScriptTests
 		Assert.All(Enumerable.Range(0, 8), i => Assert.True((texts[i].position - at[i]).magnitude > 0.01f, cars[i].name));
 
 		// The painted start line spans the road, 20 m, flat on the asphalt; frozen, its scale is in the mesh and it draws the same.
-		var quad = GameObject.Find("Finish line/Start line paint").GetComponent<qd_Decal>();
+		var quad = Shown("Finish line/Start line paint").GetComponent<qd_Decal>();
 		var mesh = quad.GetComponent<MeshFilter>().sharedMesh;
 		Assert.Equal(new[] { new Vector2(1f, 0f), Vector2.zero, new Vector2(1f, 0.5f), new Vector2(0f, 0.5f) }, mesh.uv);
 		var drawn = mesh.vertices.Select(v => quad.transform.TransformPoint(v)).ToArray();

@@ -206,7 +206,7 @@ public class RaceTests
 		var store = Human.weapons_store_script;
 		Assert.Equal((9, 9, 9), (store.rockets, store.timer_mines, store.nitros));
 		Assert.Equal(GameSettings.nitro_upgrades[1], Car(Human).motorPerformancePeak);
-		Assert.NotNull(GameObject.Find("Rocket(Clone)"));
+		Assert.NotNull(Shown("Rocket(Clone)"));
 		// Issue 5, item 1: the rocket strikes the outer barrier and the timer mine goes off behind the car, each leaving
 		// a scorch mark, one on the barrier's face and one on the asphalt; the shield takes the mine's blast.
 		Assert.True(Until(() => Scorches().Count == 2, 5), "scorch marks: " + Scorches().Count);
@@ -215,7 +215,7 @@ public class RaceTests
 		Assert.Contains(marks, m => new Vector2(m.x, m.z).magnitude > 104f);
 		Assert.True(Human.active_armor_script.shield_power < GameSettings.armor_upgrades[2]);
 		Assert.True(ButtonControlScript.this_script.armor_count_sprite.width < 100);
-		var boom = GameObject.Find("Explosion(Clone)");
+		var boom = Shown("Explosion(Clone)");
 		Assert.True(boom.GetComponent<AudioSource>().isPlaying);
 		Assert.InRange(boom.GetComponentInChildren<Light>().intensity, 1.5f, 1.85f);
 		Do("wait 3");
@@ -224,9 +224,9 @@ public class RaceTests
 		var shadow = Engine.Roots.Single(r => r.name == "Main Object").GetComponent<FastDecalsRenderer>().decals.Single();
 		shadow.y = Human.transform.position.y;
 		Assert.True((shadow - Human.transform.position).magnitude < 1f);
-		var blades = GameObject.Find("Windmill/Blades").transform.rotation;
+		var blades = Shown("Windmill/Blades").transform.rotation;
 		Do("wait 0.5");
-		Assert.NotEqual(blades, GameObject.Find("Windmill/Blades").transform.rotation);
+		Assert.NotEqual(blades, Shown("Windmill/Blades").transform.rotation);
 		Assert.True(Human.transform.Find("Mirror Camera").GetComponent<Camera>().projectionMatrix.m00 < 0f);
 	}
 
@@ -238,16 +238,16 @@ public class RaceTests
 		Do(Tap);
 		ArbiterScript.arbiter_script.LapDone(Human);
 		Do("click @HUD/Back button");
-		Assert.True(Until(() => GameObject.Find("Mine(Clone)") != null, 2));
+		Assert.True(Until(() => Shown("Mine(Clone)") != null, 2));
 		// Moved before it arms to 4 m ahead of the car, which then drives over it.
-		GameObject.Find("Mine(Clone)").transform.position += Human.transform.forward * 6f;
+		Shown("Mine(Clone)").transform.position += Human.transform.forward * 6f;
 		float top = 0f;
 		Do("axis Vertical 1");
-		Assert.True(Until(() => (top = Mathf.Max(top, Human.transform.position.y)) > 0.15f && GameObject.Find("Mine(Clone)") == null, 4), "car rose to " + top);
+		Assert.True(Until(() => (top = Mathf.Max(top, Human.transform.position.y)) > 0.15f && Shown("Mine(Clone)") == null, 4), "car rose to " + top);
 		Do("axis Vertical 0", "axis Jump 1");
 		Assert.True(Until(() => Car(Human).WheelFL.m_grounded && Human.rigidbody.velocity.magnitude < 1f, 10));
 		Do("click @HUD/Back button");
-		Assert.True(Until(() => GameObject.Find("Mine(Clone)") != null, 2));
+		Assert.True(Until(() => Shown("Mine(Clone)") != null, 2));
 	}
 
 	[Fact]
@@ -276,7 +276,7 @@ public class RaceTests
 		bool alert = false;
 		Func<int[]> used = () => new[] { bots.Sum(b => b.weapons_store_script.has_jump_pneumatics ? 10 - b.weapons_store_script.pneumatic_jumps : 0),
 			bots.Sum(b => b.nitro_script.nitro_used_count), bots.Sum(b => b.rocket_shoot_script.rockets_fired_count), bots.Sum(b => b.mine_drop_script.mines_dropped_count) };
-		Assert.True(Until(() => (alert |= GameObject.Find("UI Root/Rocket alert label") != null) && used().All(n => n > 0), 150),
+		Assert.True(Until(() => (alert |= Shown("@Rocket alert label") != null) && used().All(n => n > 0), 150),
 			"jumps, nitro, rockets, mines: " + string.Join(", ", used()) + "; rocket alert " + alert);
 	}
 

@@ -38,6 +38,13 @@ public static class Game
 
 	public static string Show() { return Do("show"); }
 
+	// The object at the path (as in Do) found as the start finds it, if it is shown.
+	public static GameObject Shown(string path)
+	{
+		var t = Commands.Lookup(path.Replace("@", "UI Root/"));
+		return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+	}
+
 	// From the menu to a new easy championship, left on its panel.
 	public static void NewChampionship(string name = "Ann")
 	{

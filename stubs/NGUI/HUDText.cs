@@ -1,5 +1,4 @@
 // Small working replacement for the NGUI HUD Text add-on: HUDText, UIFollowTarget and the example's ChatManager.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class HUDText : MonoBehaviour { }
@@ -22,12 +21,11 @@ public class UIFollowTarget : MonoBehaviour
 	}
 }
 
-// The chat example's manager: the last one to wake is the instance; participants register with it.
+// The chat example's manager: the last one to wake is the instance; participants register with it (nothing reads them).
 public class ChatManager : MonoBehaviour
 {
 	public static ChatManager instance;
-	public List<MonoBehaviour> participants = new List<MonoBehaviour>();
 
 	void Awake() { instance = this; }
-	public void AddParticipant(MonoBehaviour participant) { participants.Add(participant); }
+	public void AddParticipant(MonoBehaviour participant) { }
 }

@@ -13,29 +13,26 @@ namespace UnityEngine
         public static bool pause;
     }
 
-    // Playing lasts the clip's length (scaled by pitch) in real time, or until stopped when looping.
+    // Playing lasts the clip's length in real time, or until stopped when looping.
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool loop, mute, playOnAwake = true;
+        public float volume = 1f;
+        public bool loop, playOnAwake = true;
         bool playing;
-        float started, pausedAt = -1f;
+        float started;
 
         static float Now { get { return Time.realtimeSinceStartup; } }
-        float Length(AudioClip c) { return c.length / Mathf.Max(Mathf.Abs(pitch), 1e-3f); }
 
-        public bool isPlaying { get { return playing && clip != null && (loop || Now - started < Length(clip)); } }
+        public bool isPlaying { get { return playing && clip != null && (loop || Now - started < clip.length); } }
 
-        // Needs a clip and an enabled source on an active object; resumes after Pause.
+        // Needs a clip and an enabled source on an active object.
         public void Play()
         {
             if (clip == null || !enabled || !gameObject.activeInHierarchy) return;
-            started = pausedAt >= 0f ? Now - pausedAt : Now;
-            pausedAt = -1f; playing = true;
+            started = Now; playing = true;
         }
-        public void Stop() { playing = false; pausedAt = -1f; }
-        public void Pause() { if (isPlaying) pausedAt = Now - started; playing = false; }
+        public void Stop() { playing = false; }
 
         void OnEnable() { if (playOnAwake) Play(); }
         void OnDisable() { Stop(); }

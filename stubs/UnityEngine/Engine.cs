@@ -10,7 +10,7 @@ namespace UnityEngine
     public static class Engine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly List<(Object obj, float time)> pendingDestroy = new List<(Object, float)>();
+        internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static string pendingLoad;
         internal static bool inFrame;
         // Bumped whenever objects' activation, hierarchy or components change; cached scene lists compare it.
@@ -57,9 +57,9 @@ namespace UnityEngine
             foreach (var c in Coroutines()) if (!c.endOfFrame && c.frame < Time.frameCount && (c.waitFor == null || c.waitFor.done) && Time.time >= c.until) Advance(c);
             Each("LateUpdate");
             foreach (var c in Coroutines()) if (c.endOfFrame) { c.endOfFrame = false; Advance(c); }
-            var due = pendingDestroy.FindAll(p => p.time <= Time.time);
-            pendingDestroy.RemoveAll(p => p.time <= Time.time);
-            foreach (var p in due) DestroyNow(p.obj);
+            var due = pendingDestroy.ToArray();
+            pendingDestroy.Clear();
+            foreach (var o in due) DestroyNow(o);
             Input.EndFrame();
             inFrame = false;
             if (pendingLoad != null) DoLoad();
@@ -69,7 +69,7 @@ namespace UnityEngine
         {
             var name = pendingLoad; pendingLoad = null;
             foreach (var r in Roots) DestroyNow(r);
-            pendingDestroy.RemoveAll(p => p.obj.destroyed);
+            pendingDestroy.RemoveAll(o => o.destroyed);
             Application.loadedLevelName = name;
             scenes[name]();
         }

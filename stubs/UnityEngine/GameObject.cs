@@ -69,19 +69,6 @@ namespace UnityEngine
         }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
-        // Finds an active scene object by name, or by a "/"-separated path of names (from a root when it starts with "/").
-        public static GameObject Find(string name)
-        {
-            var parts = name.TrimStart('/').Split('/');
-            foreach (var go in Engine.objects)
-            {
-                if (!go.InScene || !go.activeInHierarchy) continue;
-                var t = go.transform; int i = parts.Length - 1;
-                while (i >= 0 && t != null && t.name == parts[i]) { t = t.parent; i--; }
-                if (i < 0 && (t == null || !name.StartsWith("/"))) return go;
-            }
-            return null;
-        }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
         {

@@ -25,7 +25,7 @@ namespace UnityEngine
 		Vector3 dir;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 		// Always unit length.
-		public Vector3 direction { get => dir; set => dir = value.normalized; }
+		public Vector3 direction => dir;
 		public override string ToString() => $"Origin: {origin}, Dir: {dir}";
 	}
 

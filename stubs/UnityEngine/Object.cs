@@ -21,8 +21,8 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return Engine.Clone(original, null, default(Quaternion)); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 
-        // Destruction is deferred to the end of the frame (after `delay` seconds of scaled time).
-        public static void Destroy(Object obj, float delay = 0f) { if (!Dead(obj)) Engine.pendingDestroy.Add((obj, Time.time + delay)); }
+        // Destruction is deferred to the end of the frame.
+        public static void Destroy(Object obj) { if (!Dead(obj)) Engine.pendingDestroy.Add(obj); }
 
         public static Object FindObjectOfType(Type type)
         {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
     public struct LayerMask
     {
         public int value;
@@ -14,7 +12,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
         public bool isTrigger;
 
         // The rigidbody on this object or the nearest parent.
@@ -79,13 +76,6 @@ namespace UnityEngine
         internal override void Local(out Vector3 c, out Vector3 s) { c = center; s = size; }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override void Local(out Vector3 c, out Vector3 s) { c = center; s = Vector3.one * (2f * radius); }
-    }
-
     // Its box is the mesh's vertex bounds (a unit box without a mesh).
     public class MeshCollider : Collider
     {
@@ -105,46 +95,37 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity, centerOfMass;
-        public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool isKinematic, useGravity = true;
-        // Pending per step: acceleration and instant velocity change, linear and angular.
-        Vector3 acc, dv, angAcc, angDv;
+        public Vector3 velocity, angularVelocity;
+        public float mass = 1f;
+        public bool useGravity = true;
+        // Pending per step: acceleration, linear and angular.
+        Vector3 acc, angAcc;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { Add(ref acc, ref dv, force, mode); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
-        // Also spins the body about its center of mass (inertia taken as the mass).
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force) { acc += force / mass; }
+        public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force)); }
+        // Also spins the body about its position (inertia taken as the mass).
+        public void AddForceAtPosition(Vector3 force, Vector3 position)
         {
-            AddForce(force, mode);
-            Add(ref angAcc, ref angDv, Vector3.Cross(position - transform.TransformPoint(centerOfMass), force), mode);
-        }
-        void Add(ref Vector3 a, ref Vector3 d, Vector3 f, ForceMode mode)
-        {
-            if (mode == ForceMode.Force || mode == ForceMode.Impulse) f = f / mass;
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration) a += f; else d += f;
+            AddForce(force);
+            angAcc += Vector3.Cross(position - transform.position, force) / mass;
         }
 
+        // Spin slows by the engine's default angular drag (0.05).
         internal void Step(float dt)
         {
-            if (!isKinematic)
-            {
-                velocity = (velocity + (acc + (useGravity ? Physics.gravity : Vector3.zero)) * dt + dv) * Mathf.Clamp01(1f - drag * dt);
-                angularVelocity = (angularVelocity + angAcc * dt + angDv) * Mathf.Clamp01(1f - angularDrag * dt);
-                transform.position += velocity * dt;
-                float deg = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
-                if (deg > 0f) transform.rotation = Quaternion.AngleAxis(deg, angularVelocity) * transform.rotation;
-            }
-            acc = dv = angAcc = angDv = Vector3.zero;
+            velocity += (acc + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
+            angularVelocity = (angularVelocity + angAcc * dt) * Mathf.Clamp01(1f - 0.05f * dt);
+            transform.position += velocity * dt;
+            float deg = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
+            if (deg > 0f) transform.rotation = Quaternion.AngleAxis(deg, angularVelocity) * transform.rotation;
+            acc = angAcc = Vector3.zero;
         }
     }
 
     public struct RaycastHit
     {
         public Vector3 point, normal;
-        public float distance;
         public Collider collider;
-        public Transform transform { get { return collider.transform; } }
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
@@ -158,12 +139,11 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
         public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
-        public Transform transform { get { return gameObject.transform; } }
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+        public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, direction, distance, layerMask, out _); }
@@ -200,7 +180,7 @@ namespace UnityEngine
                 distance = t0;
                 var n = Vector3.zero;
                 if (ax == 0) n.x = -Mathf.Sign(d.x); else if (ax == 1) n.y = -Mathf.Sign(d.y); else n.z = -Mathf.Sign(d.z);
-                hit = new RaycastHit { point = origin + d * t0, normal = n, distance = t0, collider = c };
+                hit = new RaycastHit { point = origin + d * t0, normal = n, collider = c };
             }
             return hit.collider != null;
         }
@@ -222,8 +202,8 @@ namespace UnityEngine
             return true;
         }
 
-        // Enabled and its layer in the mask.
-        static bool In(Collider c, int mask) { return c.enabled && (mask & (1 << c.gameObject.layer)) != 0; }
+        // Its layer in the mask.
+        static bool In(Collider c, int mask) { return (mask & (1 << c.gameObject.layer)) != 0; }
 
         // Components of type T on active objects of the current scene, in hierarchy order.
         // Cached until the scene changes (Engine.version); a change makes a new list, so callers must not modify it.
@@ -250,7 +230,7 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             foreach (var rb in Scene<Rigidbody>()) rb.Step(dt);
-            var cs = Scene<Collider>().FindAll(c => c.enabled);
+            var cs = Scene<Collider>();
             var min = new Vector3[cs.Count]; var max = new Vector3[cs.Count]; var body = new Rigidbody[cs.Count];
             for (int i = 0; i < cs.Count; i++) { cs[i].Box(out min[i], out max[i]); body[i] = cs[i].attachedRigidbody; }
             now.Clear();
@@ -268,7 +248,6 @@ namespace UnityEngine
                     now.Add((a, b));
                     if (touching.Contains((a, b)) || touching.Contains((b, a))) continue;
                     if (a.isTrigger || b.isTrigger) { Send(a, ra, "OnTriggerEnter", b); Send(b, rb, "OnTriggerEnter", a); continue; }
-                    if ((ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
                     // Contact at the middle of the overlap; the normal leaves the other box through the face crossed in the last step:
                     // the axis of least overlap over the relative speed along it (of least overlap when at rest).
                     Vector3 lo = new Vector3(Mathf.Max(min[i].x, min[j].x), Mathf.Max(min[i].y, min[j].y), Mathf.Max(min[i].z, min[j].z));

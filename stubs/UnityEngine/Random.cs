@@ -3,11 +3,10 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static int s = System.Environment.TickCount;
-		static System.Random rng = new System.Random(s);
+		static System.Random rng = new System.Random(System.Environment.TickCount);
 
 		// Setting the seed restarts the sequence.
-		public static int seed { get => s; set { s = value; rng = new System.Random(value); } }
+		public static int seed { set { rng = new System.Random(value); } }
 		// Max is exclusive; returns min when max <= min.
 		public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
 		// Both ends inclusive.

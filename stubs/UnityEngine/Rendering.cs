@@ -77,7 +77,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { ARGB32 = 5, RGB24 = 3 }
 
     public class Texture : Object
     {
@@ -215,20 +215,18 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public float intensity = 1f, range = 10f;
-        public Color color = Color.white;
+        public float intensity = 1f;
     }
 
     public class LensFlare : Behaviour
     {
         public float brightness = 1f;
-        public Color color = Color.white;
     }
 
     // Plays for its duration (or until stopped when looping); alive while emitting or while its last particles live.
     public class ParticleSystem : Component
     {
-        public float duration = 5f, startLifetime = 5f, emissionRate = 10f;
+        public float duration = 5f, startLifetime = 5f;
         public bool loop = true, playOnAwake = true;
         bool playing, emission = true;
         float started, ended = float.NegativeInfinity;
