@@ -267,6 +267,7 @@ public class ChampionshipData {
         ES2.Save(Installed_enhanced_mine_ejector, "ChampionshipData_Installed_enhanced_mine_ejector");
         ES2.Save(Installed_timer_mine_ejector, "ChampionshipData_Installed_timer_mine_ejector");
         ES2.Save(Installed_jump_pneumatics, "ChampionshipData_Installed_jump_pneumatics");
+        ES2.Save(Installed_NOS_instalation, "ChampionshipData_Installed_NOS_instalation");
 
         ES2.Save(Engine_upgrades, "ChampionshipData_Engine_upgrades");
         ES2.Save(Tires_upgrades, "ChampionshipData_Tires_upgrades");
@@ -331,6 +332,9 @@ public class ChampionshipData {
         d.Installed_enhanced_mine_ejector = ES2.Load<bool>("ChampionshipData_Installed_enhanced_mine_ejector");
         d.Installed_timer_mine_ejector = ES2.Load<bool>("ChampionshipData_Installed_timer_mine_ejector");
         d.Installed_jump_pneumatics = ES2.Load<bool>("ChampionshipData_Installed_jump_pneumatics");
+        // A save written before this key existed keeps the default.
+        if ( ES2.Exists("ChampionshipData_Installed_NOS_instalation") )
+            d.Installed_NOS_instalation = ES2.Load<bool>("ChampionshipData_Installed_NOS_instalation");
 
         d.Engine_upgrades = ES2.Load<int>("ChampionshipData_Engine_upgrades");
         d.Tires_upgrades = ES2.Load<int>("ChampionshipData_Tires_upgrades");

@@ -45,6 +45,8 @@ public class ChampionshipEndScript : MonoBehaviour {
         //if it is first place then special message
         if ( pos == 1 )
             message.text = string.Format(msg_first_place, System.Environment.NewLine);
+        else if ( pos <= 3 )
+            message.text = string.Format(msg_podium, cd.name, pos);
         else
             message.text = string.Format(msg_no_podium, cd.name, pos);
 

@@ -841,6 +841,8 @@ public class MainMenuControllerScript : MonoBehaviour
         
         AndroidSocialGate.StartShareIntent (GameSettings.share_tite_end_championship_table, GameSettings.share_msg_end_championship_table,
                                             tex, string.Empty);
+        // The intent has taken the image, so the texture is released.
+        Destroy (tex);
 
     }
 

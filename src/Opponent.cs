@@ -1074,13 +1074,13 @@ public class Opponent
         ES2.Save(this.Active_armor_upgrades, "Opponent_" + prefix + "_Active_armor_upgrades");
         ES2.Save(this.Front_equipment_slot, "Opponent_" + prefix + "_Front_equipment_slot");
         ES2.Save(this.Back_equipment_slot, "Opponent_" + prefix + "_Back_equipment_slot");
+        ES2.Save(this.choosen_index, "Opponent_" + prefix + "_choosen_index");
 
         return true;
     }
 
     /// <summary>
-    /// Rebuilds count rivals from the keys written by Save. choosen_index is not stored, so loaded
-    /// rivals keep 0 and use buying style 0.
+    /// Rebuilds count rivals from the keys written by Save, buying style included.
     /// </summary>
     public static List<Opponent> LoadOpponents(int count)
     {
@@ -1125,6 +1125,9 @@ public class Opponent
             opp.Active_armor_upgrades = ES2.Load<int>("Opponent_" + prefix + "_Active_armor_upgrades");
             opp.Front_equipment_slot = ES2.Load<string>("Opponent_" + prefix + "_Front_equipment_slot");
             opp.Back_equipment_slot = ES2.Load<string>("Opponent_" + prefix + "_Back_equipment_slot");
+            // A save written before this key existed keeps style 0.
+            if (ES2.Exists("Opponent_" + prefix + "_choosen_index"))
+                opp.choosen_index = ES2.Load<int>("Opponent_" + prefix + "_choosen_index");
 
             opponents.Add(opp);
         }

@@ -224,6 +224,8 @@ public class PointsTableScript : MonoBehaviour {
 		transform.Find("Button ok").gameObject.SetActive(true);
 		transform.Find("Button share").gameObject.SetActive(true);
 		AndroidSocialGate.StartShareIntent(GameSettings.share_tite_championship_table, GameSettings.share_msg_championship_table, tex, string.Empty);
+		// The intent has taken the image, so the texture is released.
+		Destroy(tex);
 			
 	}
 

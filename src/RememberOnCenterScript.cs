@@ -66,12 +66,14 @@ public class RememberOnCenterScript : MonoBehaviour{
 				 
 				current_closest.localScale = v1;	
 			}
-			// closest is never null here: if every child were inactive, current_closest would have
-			// to be non-null to get this far.
-			Vector3 v = closest.localScale;
-			v *= delta_scale;
-			 
-			closest.localScale = v;	
+			// closest is null when every child is inactive; then nothing is enlarged.
+			if(closest != null)
+			{
+				Vector3 v = closest.localScale;
+				v *= delta_scale;
+				 
+				closest.localScale = v;	
+			}
 			current_closest = closest;
 		}
 

@@ -46,8 +46,9 @@ public class TrackSelectMenuScript : MonoBehaviour
         else
         {
             // Quick race always restarts on the first track. The browse index is not kept between
-            // openings of this menu.
+            // openings of this menu, and the race track follows it.
             this.quick_race_track_index = 0;
+            MainMenuControllerScript.championship_data.current_race_track = this.quick_race_track_index;
             MenuTrackScript menuTrackScript2 = MainMenuControllerScript.this_script.menu_quick_race_tracks[0];
             GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript2.gameObject, menuTrackScript2.gameObject.transform.position, Quaternion.identity);
             gameObject2.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);

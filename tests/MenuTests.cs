@@ -125,6 +125,23 @@ public class MenuTests
 		Assert.False(Menu.GetComponent<AudioSource>().isPlaying);
 	}
 
+	// Issue 18, find 12: loaded rivals shop and refit in their own buying style; style 2 puts only jumps at the back.
+	[Fact]
+	public void Continue_LoadedRivalsKeepTheirBuyingStyle()
+	{
+		Boot();
+		Random.seed = 3;
+		NewChampionship();
+		foreach (var o in Data.opponents_list) { o.Cash = 0; o.Has_mine_ejector = o.Has_jump_pneumatics = true; }
+		Data.Save();
+		Boot(fresh: false);
+		Do("wait 2", "click @Main Panel/Play Button", "click @Play Panel/Continue Championship Button", "wait 1",
+			"click @Championship Panel/Button next", "click @Track Select Panel/Button race");
+		var style2 = new[] { "Luis Santos Rocha", "Grato Garica Montoya" };
+		Assert.Contains(Data.opponents_list, o => style2.Contains(o.Name));
+		Assert.All(Data.opponents_list, o => Assert.Equal(style2.Contains(o.Name) ? "Has_jump_pneumatics" : "Has_mine_ejector", o.Back_equipment_slot));
+	}
+
 	[Fact]
 	public void Continue_WithNoSave_ShowsTheWarning()
 	{
@@ -343,6 +360,20 @@ public class MenuTests
 		Do("click @Championship End Panel/Background bottom/Button share", "wait 0.1");
 		Assert.Contains(PluginLog.calls, c => c.StartsWith("Share: ") && c.Contains("Hi, these are my final"));
 		Assert.Contains("Main Panel/Play Button", Do("click @Championship End Panel/Background bottom/Button ok", "show"));
+	}
+
+	// Issue 18, find 4: second or third place overall ends the season with the podium message.
+	[Fact]
+	public void SeasonEnd_SecondPlaceGetsThePodiumMessage()
+	{
+		Boot();
+		NewChampionship();
+		Data.current_race_track = 2;
+		Data.points = 500;
+		Data.opponents_list[0].Points = 1000;
+		RaceAndReturn(2, 90f);
+		Assert.Contains("Championship End Panel/Message: Ann, you finished the championship on the podium, in position 2", Do("show"));
+		Assert.NotNull(Shown("@Championship End Panel/Second place"));
 	}
 
 	[Fact]
