@@ -335,9 +335,10 @@ public class AerodynamicTrailScript : MonoBehaviour
 									max_idx = pair_idx;
 								}
 								
-								// Slots 0 and 4 are neighbours across the wrap only when
-								// point_rows is 5. In that case slot 0 counts as the later one.
-								if ((closest_my_l_idx == 0 && pair_idx == 4) || (closest_my_l_idx == 4 && pair_idx == 0))
+								// The first and last slots are neighbours across the wrap. In that
+								// case slot 0 counts as the later one.
+								int last_idx = enemy_l_points.Length-1;
+								if ((closest_my_l_idx == 0 && pair_idx == last_idx) || (closest_my_l_idx == last_idx && pair_idx == 0))
 								{
 									max_idx = 0;
 								}

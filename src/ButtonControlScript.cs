@@ -243,9 +243,6 @@ public class ButtonControlScript : MonoBehaviour {
 	}
 	
 	public void ThrottleReleased(){
-		if(!MainObjectScript.m_script.human_player.arbiter_allow_drive){
-			return;
-		}
 		throttle_pressed = -1;
 	}
 
@@ -257,9 +254,6 @@ public class ButtonControlScript : MonoBehaviour {
 	}
 	
 	public void BreakReleased(){
-		if(!MainObjectScript.m_script.human_player.arbiter_allow_drive){
-			return;
-		}
 		break_pressed = -1;
 	}
 
@@ -272,7 +266,7 @@ public class ButtonControlScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Releases are not gated, so left and right always clear even while driving is blocked.
+	/// Releases are not gated, so every button clears even while driving is blocked.
 	/// </summary>
 	public void LeftReleased(){
 		left_pressed = -1;
@@ -379,31 +373,20 @@ public class ButtonControlScript : MonoBehaviour {
 			return;
 		}
 
-		// Each owned ejector that matches drops a mine in turn and overwrites count. A false
-		// result from any of them aborts without touching the UI.
+		// Each owned item overwrites count, so the one on the button (as in InitButtons) is used
+		// once per press: a jump when jump pneumatics are owned, else a mine. A false result
+		// aborts without touching the UI.
 		int count = 0;
 		if(human_player.weapons_store_script.has_mine_ejector){
 			count = human_player.weapons_store_script.mines;
-
-			if(!human_player.mine_drop_script.DropMine()){
-				return;
-			}
 		}
 		//ulepszona wyrzutnia ma priorytet
 		if(human_player.weapons_store_script.has_enhanced_mine_ejector){
 			count = human_player.weapons_store_script.enhanced_mines;
-
-			if(!human_player.mine_drop_script.DropMine()){
-				return;
-			}
 		}
 
 		if(human_player.weapons_store_script.has_timer_mine_ejector){
 			count = human_player.weapons_store_script.timer_mines;
-			
-			if(!human_player.mine_drop_script.DropMine()){
-				return;
-			}
 		}
 
 
@@ -413,6 +396,8 @@ public class ButtonControlScript : MonoBehaviour {
 			if(!human_player.pneumatic_jump_script.DoJump()){
 				return;
 			}
+		}else if(!human_player.mine_drop_script.DropMine()){
+			return;
 		}
 		//zeby tu bylo to musi dzialac ocb
 		count--;

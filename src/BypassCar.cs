@@ -454,6 +454,8 @@ public class BypassCar : Task
 					  }
 				  }
 			   }
+			   // With no usable side found this update, the old steer point is kept.
+			   if (possible_chosen_side != 0)
 			   if (possible_chosen_side == chosen_side)
 			   {
 			         delta_distance_bypassing = possible_steer_point;

@@ -89,8 +89,7 @@ public class BypassMine : Task
       space_r = space_right	;
       if (space_left < 0 && space_right < 0) // no place for bypass - interpret it like not activated
          return false; 
-      CalculateSteerPoint(space_left, space_right);
-      return true;
+      return CalculateSteerPoint(space_left, space_right);
    }
    
    private void CalculateSmoothWp()
@@ -126,10 +125,10 @@ public class BypassMine : Task
    }
    
    /// <summary>
-   /// If the path line does not intersect the mine line, steer_point becomes Vector3.zero. It also
-   /// becomes zero when no side is usable.
+   /// False when the path line does not intersect the mine line or no side is usable; steer_point
+   /// then keeps its value.
    /// </summary>
-   private void CalculateSteerPoint(float space_left, float space_right)
+   private bool CalculateSteerPoint(float space_left, float space_right)
    {
       Vector3 ptOfIntersection;
 	  Vector3 target_wp_pos = Vector3.zero;
@@ -140,10 +139,10 @@ public class BypassMine : Task
 	  else
 	     target_wp_pos = ai.player_script.Current_wp.position;
 	  Vector3 steer_point = Vector3.zero;
+	  bool flag = false;
 	  // The space values are compared against squared distances, so they act as squared lengths.
 	  if (ai.LineIntersection(ai.transform.position, target_wp_pos, choosen_mine.transform.position, choosen_mine.left_hit, out ptOfIntersection))
       {
-		 bool flag = false;
   		 if (space_left > 0) // possible steer
 		 {
 		    if ((ptOfIntersection - choosen_mine.vect_pos_l).sqrMagnitude < space_left)
@@ -214,14 +213,16 @@ public class BypassMine : Task
 				 }
 			 }
 			 steer_point = possible_steer_point;
+			 flag = min_dist_sqr < 10000.0f;
 		}
 	  }
-	  this.steer_point = steer_point;
+	  if (flag)
+	     this.steer_point = steer_point;
+	  return flag;
    }
    
    public override bool CheckDeactivation()
    {
-	  // Deactivation checks use check_activation_time, not check_deactivation_time.
 	  if (choosen_mine == null)
 	    return true;
       if (current_waypoint != ai.player_script.Current_wp)
@@ -229,9 +230,9 @@ public class BypassMine : Task
          current_waypoint = ai.player_script.Current_wp;
          smooth_wp_flag = false;
 	  }
-      if (Time.time < check_activation_time)
+      if (Time.time < check_deactivation_time)
 	     return false;
-      check_activation_time = Time.time + check_activation_period;
+      check_deactivation_time = Time.time + check_deactivation_period;
 	  // check if car already near steer point of active task - wait to car rerequest task
 	  if ((steer_point - ai.transform.position).sqrMagnitude < deactivation_distance_to_steer_point_sqr)
 	    return true;
@@ -256,7 +257,8 @@ public class BypassMine : Task
 	     choosen_mine.CalculateDistDoTrackSidesFromCarDirection(ai.rigidbody.velocity.normalized);
 	     float space_left = choosen_mine.space_left;
 	     float space_right = choosen_mine.space_right;
-	     // Uses the space values cached at activation, not the freshly computed locals.
+	     space_l = space_left;
+	     space_r = space_right;
 	     CalculateSteerPoint(space_l, space_r);
 		 check_calculation_time = Time.time + check_calculation_period;
 	 }

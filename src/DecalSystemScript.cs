@@ -56,18 +56,6 @@ public class DecalSystemScript : MonoBehaviour {
 		Ray ray = new Ray(pos, direction);
 		if ( Physics.Raycast(ray, out hit, Mathf.Infinity, scan_layer_mask) && hit.rigidbody == null ) 
 		{
- 			if(m_DecalsInstances.Count >= m_MaximumNumberOfDecals)
-			{
-				DS_Decals instance = m_DecalsInstances[0];
-				if (instance != null)
-					Destroy(instance.gameObject);
-				m_DecalsInstances.RemoveAt(0);
-			}
-
-			DS_Decals decalsInstance = Instantiate(m_DecalsPrefab) as DS_Decals;
-
-			m_DecalsMesh.Initialize(decalsInstance);
-
 			Vector3 projectorPosition = hit.point - m_DecalProjectorOffset * ray.direction.normalized;
 			Quaternion projectorRotation = ProjectorRotationUtility.ProjectorRotation(Camera.main.transform.forward, Vector3.up);
 
@@ -90,15 +78,28 @@ public class DecalSystemScript : MonoBehaviour {
 					mesh = meshFilter.sharedMesh;
 				}
 
+				// The oldest decal goes and a new one is made only when the surface has a mesh.
 				if(mesh != null)
 				{
+					if(m_DecalsInstances.Count >= m_MaximumNumberOfDecals)
+					{
+						DS_Decals instance = m_DecalsInstances[0];
+						if (instance != null)
+							Destroy(instance.gameObject);
+						m_DecalsInstances.RemoveAt(0);
+					}
+
+					DS_Decals decalsInstance = Instantiate(m_DecalsPrefab) as DS_Decals;
+
+					m_DecalsMesh.Initialize(decalsInstance);
+
 					DecalProjector decalProjector = new DecalProjector(projectorPosition, projectorRotation, m_DecalProjectorScale, m_CullingAngle, m_MeshOffset, m_UVRectangleIndex, m_UVRectangleIndex);
 
 					m_DecalsInstances.Add(decalsInstance);
 					m_DecalsMesh.AddProjector(decalProjector);
 
-					Matrix4x4 ColliderWorldToLocalMatrix = hit.collider.renderer.transform.worldToLocalMatrix;
-					Matrix4x4 ColliderLocalToWorldMatrix = hit.collider.renderer.transform.localToWorldMatrix; 
+					Matrix4x4 ColliderWorldToLocalMatrix = hit.collider.transform.worldToLocalMatrix;
+					Matrix4x4 ColliderLocalToWorldMatrix = hit.collider.transform.localToWorldMatrix; 
 
 					m_DecalsMesh.Add(mesh, ColliderWorldToLocalMatrix, ColliderLocalToWorldMatrix);
 
@@ -108,8 +109,11 @@ public class DecalSystemScript : MonoBehaviour {
 
 					decalsInstance.UpdateDecalsMeshes(m_DecalsMesh);
 
-					decalsInstance.DecalsMeshRenderers[0].MeshRenderer.lightmapIndex = meshRenderer.lightmapIndex; 
-					decalsInstance.DecalsMeshRenderers[0].MeshRenderer.lightmapTilingOffset = meshRenderer.lightmapTilingOffset; 
+					if(meshRenderer != null)
+					{
+						decalsInstance.DecalsMeshRenderers[0].MeshRenderer.lightmapIndex = meshRenderer.lightmapIndex; 
+						decalsInstance.DecalsMeshRenderers[0].MeshRenderer.lightmapTilingOffset = meshRenderer.lightmapTilingOffset; 
+					}
 
 					NextUVRectangleIndex(decalsInstance);
 				}

@@ -170,13 +170,14 @@ public class DropMine : Task {
 		RaycastHit hit_info;
 		
 		float segment_r_sqr = -1.0f;
-		Vector3 segment_r_end = Vector3.zero;
+		Vector3 segment_r_end = car_origin + r_to_car * 50.0f;
 		
 		float segment_l_sqr = -1.0f;
-		Vector3 segment_l_end = Vector3.zero;
+		Vector3 segment_l_end = car_origin + l_to_car * 50.0f;
 		
 		// A segment length of -1 marks a side with no wall hit or with less than space_required
-		// room, and that side is then never selected.
+		// room, and that side is then never selected. Its end stays at the ray's reach, so the
+		// line between the ends still runs across the track.
 		if(Physics.Raycast(car_origin, r_to_car, out hit_info, 50.0f, this.raycast_layer_mask)){
 			segment_r_end = hit_info.point + l_to_car * space_required;
 			

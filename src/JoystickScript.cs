@@ -119,7 +119,7 @@ public class JoystickScript : MonoBehaviour {
 							if (is_follow_mode) {								
 								// Follow mode shifts the stick origin with the finger, but only
 								// while the new origin stays inside the region.
-								float new_x =  Input.mousePosition.x + max_move;
+								float new_x =  touch.position.x + max_move;
 								if (new_x > joy_region.x && new_x < joy_region.x + joy_region.width) {
 									start_pos.x = new_x;
 								}								
@@ -129,7 +129,7 @@ public class JoystickScript : MonoBehaviour {
 						if (delta_move.x < -max_move) {						
 							// follow mouse position
 							if (is_follow_mode) {								
-								float new_x =  Input.mousePosition.x - max_move;
+								float new_x =  touch.position.x - max_move;
 								if (new_x > joy_region.x && new_x < joy_region.x + joy_region.width) {									
 									start_pos.x = new_x;
 								}								
@@ -220,9 +220,9 @@ public class JoystickScript : MonoBehaviour {
 		if (is_moving == true) {			
 			// Subtracting delta_move places the knob under the finger, since delta_move is start
 			// minus current.
-			px = start_pos.x - delta_move.x - texture1_width_px/2;	// "delta_move" at his max coresponds to the width/2 (max_move) !
+			px = start_pos.x - delta_move.x - texture2_width_px/2;	// "delta_move" at his max coresponds to the width/2 (max_move) !
 			
-			py = Screen.height-(start_pos.y - delta_move.y + texture1_height_px/2);
+			py = Screen.height-(start_pos.y - delta_move.y + texture2_height_px/2);
 			
 			//Square2 = knob : centered on the joystick 'ball'
 			GUI.DrawTexture(new Rect (px, py, texture2_width_px, texture2_height_px),

@@ -23,6 +23,8 @@ public class LenghtMeterScript : MonoBehaviour {
 	}
 	
 	void TurnOn() {
+		// A chain still waiting on its last sample is stopped, so only one chain measures.
+		StopAllCoroutines();
 		measuring = true;
 		StartCoroutine(Measure());
 	}

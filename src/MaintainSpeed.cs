@@ -35,9 +35,8 @@ public class MaintainSpeed : Task {
 			return true;
 		}
 		
-		// This condition also covers the band test above, so with deactivate_on_speed_achieved the
-		// task ends whenever speed is below speed plus delta.
-		if(this.deactivate_on_speed_achieved && this.ai.GetForwardSpeed() < this.speed + this.speed_check_delta){
+		// A task that only slows down ends whenever speed is below speed plus delta.
+		if(this.deactivate_on_speed_achieved && this.only_slow_down && this.ai.GetForwardSpeed() < this.speed + this.speed_check_delta){
 			return true;
 		}
 		

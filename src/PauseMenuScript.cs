@@ -27,9 +27,10 @@ public class PauseMenuScript : MonoBehaviour {
 	}
 
 	public void GoToMenuButtonClicked() {
-		// Time scale persists across level loads, so it is reset before leaving or the menu would
-		// stay frozen.
+		// Time scale and the audio pause persist across level loads, so they are reset before
+		// leaving or the menu would stay frozen and silent.
 		Time.timeScale = 1.0f;
+		AudioListener.pause = false;
 		Application.LoadLevel("menu");
 	}
 
@@ -60,7 +61,9 @@ public class PauseMenuScript : MonoBehaviour {
 			});
 		}
 
-		// Reloading the current scene restarts the same track.
+		// Reloading the current scene restarts the same track, unpaused.
+		Time.timeScale = 1.0f;
+		AudioListener.pause = false;
 		Application.LoadLevel(Application.loadedLevelName);
 	}
 

@@ -84,8 +84,6 @@ public class PlayerScript : MonoBehaviour {
    }
    
    void Awake () {
-      // This overwrites the PositiveInfinity set in the field initializer.
-      best_lap = 300.2442f;
       GameObject t = GameObject.FindWithTag("main_object");
       m_script = t.GetComponent<MainObjectScript>();
       m_script.players.Add(this);
@@ -108,7 +106,8 @@ public class PlayerScript : MonoBehaviour {
       pl_collider = Instantiate(player_collider, gameObject.transform.position, Quaternion.Euler(0, 90, 0)) as GameObject;
       m_car = gameObject.GetComponent<CarControl>();
       center_of_mass = m_car.CenterOfMass;
-      alert_rockets_label = GameObject.FindWithTag("main_ui_root").transform.Find("Rocket alert label").GetComponent<UILabel>();
+      GameObject ui_root = GameObject.FindWithTag("main_ui_root");
+      if (ui_root) alert_rockets_label = ui_root.transform.Find("Rocket alert label").GetComponent<UILabel>();
    }
     
    void OnDestroy () {
@@ -780,16 +779,19 @@ public class PlayerScript : MonoBehaviour {
    
    private bool is_playing_beep;
    
+   // Counts the beep loops started; only the newest one goes on.
+   private int beep_loop;
+   
    private void StartPlayAlertBeep () {
       if (!is_playing_beep) {
          is_playing_beep = true;
-         StartCoroutine(PlayAlertBeep());
+         StartCoroutine(PlayAlertBeep(++beep_loop));
       }
    }
    
    private void StopPlayAlertBeep () {
       // This only clears the flag. A wait that is already running ends after its current delay
-      // without scheduling another beep.
+      // without scheduling another beep, also when a newer loop has started meanwhile.
       is_playing_beep = false;
    }
    
@@ -799,7 +801,7 @@ public class PlayerScript : MonoBehaviour {
    /// half of alert_rockets_max_dist_sqr gives 0.3 s. Anything at or beyond the maximum gives 0.5
    /// s.
    /// </summary>
-   private IEnumerator PlayAlertBeep () {
+   private IEnumerator PlayAlertBeep (int loop) {
       alert_rockets_beep.Play();
       if (alert_rockets.Count == 0) {
          is_playing_beep = false;
@@ -816,7 +818,7 @@ public class PlayerScript : MonoBehaviour {
          if (dist_to_one > 1) dist_to_one = 1;
          float wait = Mathf.Lerp(min_p, max_p, dist_to_one);
          yield return new WaitForSeconds(wait);
-         if (is_playing_beep) StartCoroutine(PlayAlertBeep());
+         if (is_playing_beep && loop == beep_loop) StartCoroutine(PlayAlertBeep(loop));
       }
    }
 }

@@ -138,6 +138,8 @@ public class RaceResultsTableScript : MonoBehaviour {
 
 		string share_txt = string.Format(GameSettings.share_msg_race_finish_table, current_race_index);
 		AndroidSocialGate.StartShareIntent(GameSettings.share_tite_race_finish_table, share_txt, tex, string.Empty);
+		// The intent has taken the image, so the texture is released.
+		Destroy(tex);
 		
 	}
 	

@@ -77,18 +77,17 @@ public class RocketShootScript : MonoBehaviour {
 		if(!p_script.weapons_free) return false;
 		if(!store.has_guidance_rocket_luncher && !store.has_rocket_luncher)
 			return false;
-		// With both launchers owned, either count at zero blocks firing, and each shot spends one
-		// of each.
-		if(store.has_rocket_luncher && store.rockets == 0)
-			return false;
-		if(store.has_guidance_rocket_luncher && store.guidance_rockets == 0)
+		// With both launchers owned, guided rockets go first, then plain ones; a shot spends one
+		// rocket of the kind launched.
+		bool guided = store.has_guidance_rocket_luncher && store.guidance_rockets > 0;
+		if(!guided && (!store.has_rocket_luncher || store.rockets == 0))
 			return false;
 		if(Time.time < next_shoot_time)
 			return false;
-		if(store.has_rocket_luncher)
-			store.rockets --;
-		if(store.has_guidance_rocket_luncher)
+		if(guided)
 			store.guidance_rockets --;
+		else
+			store.rockets --;
 
 		fake_rocket.SetActive(false);
 		// The dummy reloads only while ammo is left.
@@ -101,7 +100,7 @@ public class RocketShootScript : MonoBehaviour {
 		Vector3 shoot_from = fake_rocket_position.position;
 
 		GameObject rocket;
-		if(store.has_guidance_rocket_luncher)
+		if(guided)
 		{
 			rocket = (GameObject)Instantiate(guidance_rocket_prefab, shoot_from + transform.forward * 0.3f, transform.rotation);
 		}

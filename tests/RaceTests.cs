@@ -150,10 +150,13 @@ public class RaceTests
 	// BypassCar (issue 5, item 4) of a computer car passing a rival parked on track_03's first straight. It first aims
 	// 3 m outside the rival; then, from (fwd, lat) of the rival, a new aim lies on the other side, and the side may only
 	// change when the car is over sqrt(40) m from the steer point (rival + up + offset): 7.3 m away it changes and the
-	// car heads straight on (steer 0); 1.4 m away it keeps the old point, square to its right (steer 1).
+	// car heads straight on (steer 0); 1.4 m away it keeps the old point, square to its right (steer 1). Issue 17, find 10:
+	// level with waypoint 7 and 7 m inside, the way to it runs along the rival's cross line, so no side is found and the
+	// car, facing inward, keeps the old point behind on its left (steer -1), not the rival's centre on its right.
 	[Theory]
 	[InlineData(-2f, -3f, 8, 0f, 0f)]
 	[InlineData(3f, 3f, 6, 90f, 1f)]
+	[InlineData(1f, -7f, 6, 90f, -1f)]
 	public void BypassCar_SwitchesSideOnlyAwayFromTheSteerPoint(float fwd, float lat, int wp, float heading, float steer)
 	{
 		Boot();
@@ -190,6 +193,31 @@ public class RaceTests
 		car.Current_wp = wps[wp];
 		rival.rigidbody.velocity = (car.transform.position - rival.transform.position).normalized * 5f;
 		Assert.Equal(steer, task.HandleSteer(), 1);
+	}
+
+	// Issue 17, find 11: a computer car 2 m inside waypoint 7 on track_03's first straight, an armed mine 10 m ahead (held just
+	// above the road, which would block the line of sight to it). The way to the waypoint runs along the mine's cross line, so
+	// there is no point to pass it by and the task stays off.
+	[Fact]
+	public void BypassMine_NoPointToPassBy_LeavesTheTaskOff()
+	{
+		Boot();
+		GameSettings.UnlockTrack(3);
+		Do("click @Main Panel/Play Button", "click @Play Panel/Quick Race Button", "click @Quick Race Panel/Button left", "click @Quick Race Panel/Bottom Menu/Equipment Button",
+			"click #Back/mine_dropper", "click #Button ok", "click @Quick Race Panel/Button race", "wait 3.5", Tap);
+		MainObjectScript.m_script.debug_disable_ai = true;
+		ArbiterScript.arbiter_script.LapDone(Human);
+		Do("click @HUD/Back button");
+		Assert.True(Until(() => AIScript.activated_mines.Count > 0, 3));
+		var mine = AIScript.activated_mines[0].transform;
+		var wp = Waypoints[6];
+		mine.position = new Vector3(wp.position.x + 10f, 0.1f, wp.position.z);
+		var car = Bots[0];
+		car.transform.position = new Vector3(wp.position.x, 0.05f, wp.position.z - 2f);
+		car.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		car.rigidbody.velocity = Vector3.right * 10f;
+		car.Current_wp = wp;
+		Assert.False(new BypassMine(car.GetComponent<AIScript>()).CheckActivation());
 	}
 
 	[Fact]
@@ -307,7 +335,7 @@ public class RaceTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.NotEqual(at, Human.transform.position);
 		Analytics.events.Clear();
-		s = Do("key Escape", "click @Pause menu/Restart button", "show");
+		s = Do("key Escape", "click @Pause menu/Restart button", "wait 0.5", "show");
 		Assert.Equal("track_01", Application.loadedLevelName);
 		Assert.Contains("Loading panel/Loading label", s);
 		Assert.Equal(0f, Human.rigidbody.velocity.magnitude, 1);

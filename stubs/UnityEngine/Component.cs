@@ -46,6 +46,8 @@ namespace UnityEngine
             Engine.Advance(c);
             return c;
         }
+
+        public void StopAllCoroutines() { coroutines.Clear(); }
     }
 
     // A running coroutine: a stack of enumerators (nested ones on top) and what it waits for.
