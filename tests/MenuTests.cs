@@ -26,7 +26,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job1_MenuStart_LoadsSavedTracksAndShowsBannerAndMusic()
+	public void MenuStart_LoadsSavedTracksAndShowsBannerAndMusic()
 	{
 		Boot();
 		GameSettings.UnlockTrack(2);
@@ -43,7 +43,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job2_Navigation_ButtonsAndBackKeySwitchPanels()
+	public void Navigation_ButtonsAndBackKeySwitchPanels()
 	{
 		Boot();
 		var s = Do("click @Main Panel/Play Button", "show");
@@ -58,7 +58,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job3_Settings_TogglesShowAndSave()
+	public void Settings_TogglesShowAndSave()
 	{
 		Boot();
 		var s = Do("click @Main Panel/Settings Button", "click @Settings Panel/Music Button", "click @Settings Panel/Sound Button",
@@ -72,7 +72,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job4_NewChampionship_NameFlagDifficultyMakeASavedChampionship()
+	public void NewChampionship_NameFlagDifficultyMakeASavedChampionship()
 	{
 		Boot();
 		Do("click @Main Panel/Play Button", "click @Play Panel/New Championship Button", "type @New Championship Panel/Name Step/Name Input Ann Lee",
@@ -107,7 +107,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job5_Continue_AfterRestart_LoadsChampionshipRivalsSettingsAndGold()
+	public void Continue_AfterRestart_LoadsChampionshipRivalsSettingsAndGold()
 	{
 		Boot();
 		Do("click @Main Panel/Settings Button", "click @Settings Panel/Music Button", "click @Settings Panel/back button");
@@ -125,7 +125,7 @@ public class MenuTests
 		Assert.False(Menu.GetComponent<AudioSource>().isPlaying);
 	}
 
-	// Issue 18, find 12: loaded rivals shop and refit in their own buying style; style 2 puts only jumps at the back.
+	// Loaded rivals shop and refit in their own buying style; style 2 puts only jumps at the back.
 	[Fact]
 	public void Continue_LoadedRivalsKeepTheirBuyingStyle()
 	{
@@ -153,7 +153,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job6_Shop_BuysInstallsAndPaints()
+	public void Shop_BuysInstallsAndPaints()
 	{
 		Boot();
 		NewChampionship();
@@ -190,7 +190,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job7_Gold_ExchangedForCash()
+	public void Gold_ExchangedForCash()
 	{
 		Boot();
 		GameSettings.AddGold(2);
@@ -225,7 +225,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job8_Standings_TableAndShare()
+	public void Standings_TableAndShare()
 	{
 		Boot();
 		NewChampionship("Ann");
@@ -242,7 +242,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job9_TrackSelect_ChampionshipTrackAndQuickRaceSetUp()
+	public void TrackSelect_ChampionshipTrackAndQuickRaceSetUp()
 	{
 		Boot();
 		NewChampionship();
@@ -291,7 +291,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job10_StartRace_RivalsShopAndTheTrackLoadsWithATip()
+	public void StartRace_RivalsShopAndTheTrackLoadsWithATip()
 	{
 		Boot();
 		NewChampionship();
@@ -332,7 +332,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job11_BackFromRaces_LapRecordUnlockNextTrackAndSeasonEnd()
+	public void BackFromRaces_LapRecordUnlockNextTrackAndSeasonEnd()
 	{
 		Boot();
 		NewChampionship();
@@ -362,7 +362,7 @@ public class MenuTests
 		Assert.Contains("Main Panel/Play Button", Do("click @Championship End Panel/Background bottom/Button ok", "show"));
 	}
 
-	// Issue 18, find 4: second or third place overall ends the season with the podium message.
+	// Second or third place overall ends the season with the podium message.
 	[Fact]
 	public void SeasonEnd_SecondPlaceGetsThePodiumMessage()
 	{

@@ -5,11 +5,11 @@ using VeldaLin.Decals;
 using Xunit;
 using static Game;
 
-// The plug-in scripts kept in src/ (job 26), in a started quick race on track_01.
+// The plug-in scripts kept in src/, in a started quick race on track_01.
 public class PluginScriptTests
 {
 	[Fact]
-	public void Job26_VirtualStickAndTouchpadAxes_HudTextsFollowTheCars_DecalQuadKeepsItsSize()
+	public void VirtualStickAndTouchpadAxes_HudTextsFollowTheCars_DecalQuadKeepsItsSize()
 	{
 		StartQuickRace();
 		// A finger put down on the stick (centre 0.25 across, 0.7 down the screen) and dragged past its rim to the right.

@@ -7,8 +7,8 @@ using Edelweiss.DecalSystem;
 using static Game;
 using Analytics = UnityEngine.Cloud.Analytics.UnityAnalytics;
 
-// The track scenes' jobs (12-25), run through the start's commands as a player gives them. Job 20 (HUD) is checked
-// within the others: speed (14), position, weapons-free and lap-record labels (13), rival tags (12), counts (16), rocket alert (17), lap timer (13).
+// The track scenes, run through the start's commands as a player gives them. The HUD is checked within the others:
+// speed, position, weapons-free, lap-record and lap-timer labels, rival tags, counts and the rocket alert.
 public class RaceTests
 {
 	static CarControl Car(PlayerScript p) { return p.GetComponent<CarControl>(); }
@@ -22,7 +22,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job12_SetUp_GridByPointsLoadoutPaintRivalTagsAndTapToStart()
+	public void SetUp_GridByPointsLoadoutPaintRivalTagsAndTapToStart()
 	{
 		Boot();
 		NewChampionship();
@@ -57,7 +57,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job13_Race_TwoLapsEndWithResultsRewardChampionshipDataAndOkBackToMenu()
+	public void Race_TwoLapsEndWithResultsRewardChampionshipDataAndOkBackToMenu()
 	{
 		QuickRace();
 		int cash = Data.cash;
@@ -86,7 +86,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job14_HumanDriving_TouchButtonsKeysJoystickAndTiltReachTheCar()
+	public void HumanDriving_TouchButtonsKeysJoystickAndTiltReachTheCar()
 	{
 		QuickRace();
 		var car = Car(Human);
@@ -102,7 +102,6 @@ public class RaceTests
 		Assert.Equal(0.5f, car.steerInput, 3);
 	}
 
-	// Issue 5, item 5.
 	[Fact]
 	public void KeyboardHandbrake_BrakesOnlyTheHumansCar()
 	{
@@ -113,7 +112,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job15_AiDriving_FollowsTheWaypointsAtTheirSpeedsPassesCarsAndBacksOffABarrier()
+	public void AiDriving_FollowsTheWaypointsAtTheirSpeedsPassesCarsAndBacksOffABarrier()
 	{
 		QuickRace();
 		// The leader is turned to face the outer barrier, its nose almost on it, before the start.
@@ -147,11 +146,11 @@ public class RaceTests
 		}
 	}
 
-	// BypassCar (issue 5, item 4) of a computer car passing a rival parked on track_03's first straight. It first aims
+	// BypassCar of a computer car passing a rival parked on track_03's first straight. It first aims
 	// 3 m outside the rival; then, from (fwd, lat) of the rival, a new aim lies on the other side, and the side may only
 	// change when the car is over sqrt(40) m from the steer point (rival + up + offset): 7.3 m away it changes and the
-	// car heads straight on (steer 0); 1.4 m away it keeps the old point, square to its right (steer 1). Issue 17, find 10:
-	// level with waypoint 7 and 7 m inside, the way to it runs along the rival's cross line, so no side is found and the
+	// car heads straight on (steer 0); 1.4 m away it keeps the old point, square to its right (steer 1).
+	// Level with waypoint 7 and 7 m inside, the way to it runs along the rival's cross line, so no side is found and the
 	// car, facing inward, keeps the old point behind on its left (steer -1), not the rival's centre on its right.
 	[Theory]
 	[InlineData(-2f, -3f, 8, 0f, 0f)]
@@ -195,7 +194,7 @@ public class RaceTests
 		Assert.Equal(steer, task.HandleSteer(), 1);
 	}
 
-	// Issue 17, find 11: a computer car 2 m inside waypoint 7 on track_03's first straight, an armed mine 10 m ahead (held just
+	// A computer car 2 m inside waypoint 7 on track_03's first straight, an armed mine 10 m ahead (held just
 	// above the road, which would block the line of sight to it). The way to the waypoint runs along the mine's cross line, so
 	// there is no point to pass it by and the task stays off.
 	[Fact]
@@ -221,7 +220,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job16_22_23_HumanWeapons_FireDropBoostAndShield_ScorchMarksShadowsAndEffects()
+	public void HumanWeapons_FireDropBoostAndShield_ScorchMarksShadowsAndEffects()
 	{
 		QuickRace("@Quick Race Panel/Bottom Menu/Opponents Button", "@Quick Race Panel/Bottom Menu/Equipment Button", "#Front/rocket_luncher",
 			"#Back/timer_mine_dropper", "#Nitro/MK1", "#Shield/MK2", "#Button ok");
@@ -235,7 +234,7 @@ public class RaceTests
 		Assert.Equal((9, 9, 9), (store.rockets, store.timer_mines, store.nitros));
 		Assert.Equal(GameSettings.nitro_upgrades[1], Car(Human).motorPerformancePeak);
 		Assert.NotNull(Shown("Rocket(Clone)"));
-		// Issue 5, item 1: the rocket strikes the outer barrier and the timer mine goes off behind the car, each leaving
+		// The rocket strikes the outer barrier and the timer mine goes off behind the car, each leaving
 		// a scorch mark, one on the barrier's face and one on the asphalt; the shield takes the mine's blast.
 		Assert.True(Until(() => Scorches().Count == 2, 5), "scorch marks: " + Scorches().Count);
 		var marks = Scorches().Select(d => d.Projectors.Single().Position).ToList();
@@ -258,7 +257,7 @@ public class RaceTests
 		Assert.True(Human.transform.Find("Mirror Camera").GetComponent<Camera>().projectionMatrix.m00 < 0f);
 	}
 
-	// Issue 12: a car driven onto a mine takes its blast, lands back on its wheels and lays its next mine.
+	// A car driven onto a mine takes its blast, lands back on its wheels and lays its next mine.
 	[Fact]
 	public void Mines_ACarOverAMineIsBlownUp_ThenLaysItsNextMineOnTheRoad()
 	{
@@ -279,7 +278,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job17_AiWeapons_RivalsUseNitroJumpsRocketsAndMines_RocketAlertShown()
+	public void AiWeapons_RivalsUseNitroJumpsRocketsAndMines_RocketAlertShown()
 	{
 		Boot();
 		NewChampionship();
@@ -309,7 +308,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job18_Slipstream_CutsTheDragOfACarInARivalsWake()
+	public void Slipstream_CutsTheDragOfACarInARivalsWake()
 	{
 		QuickRace();
 		float drag = Car(Human).airDrag;
@@ -319,7 +318,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job19_25_PauseMenu_PausesSoundControlsContinueRestartMenu_RestartRecordsAnalytics()
+	public void PauseMenu_PausesSoundControlsContinueRestartMenu_RestartRecordsAnalytics()
 	{
 		QuickRace();
 		var s = Do(Tap, "axis Vertical 1", "wait 1", "click @Pause button", "show");
@@ -345,7 +344,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job21_Reset_ARolledCarIsPutBackUpright_AFallenOneAtOnce()
+	public void Reset_ARolledCarIsPutBackUpright_AFallenOneAtOnce()
 	{
 		QuickRace();
 		Do(Tap);
@@ -360,7 +359,7 @@ public class RaceTests
 
 	// The human's car put on the infield grass, standing still where no other reset check fires, is put back on the road.
 	[Fact]
-	public void Job21_OffTrack_ACarOnTheInfieldGrassIsResetToTheRoad()
+	public void OffTrack_ACarOnTheInfieldGrassIsResetToTheRoad()
 	{
 		StartQuickRace();
 		var back = Human.next_arbiter_wp.prev_waypoint.position;
@@ -374,7 +373,7 @@ public class RaceTests
 	}
 
 	[Fact]
-	public void Job24_LengthMeter_LKeyMeasuresTheDistanceDriven()
+	public void LengthMeter_LKeyMeasuresTheDistanceDriven()
 	{
 		QuickRace();
 		Do(Tap);
