@@ -31,7 +31,7 @@ public class AIScript : MonoBehaviour
 	[HideInInspector]
 	public float steer;
 
-	private Vector2 delta_control = default(Vector2);
+	private Vector2 delta_control;
 
 	[HideInInspector]
 	public int active_throttle_priority;
@@ -303,8 +303,7 @@ public class AIScript : MonoBehaviour
 	/// </summary>
 	public Vector3 CheckSpeedToRival(Enemy e)
 	{
-		Vector3 result = base.gameObject.GetComponent<Rigidbody>().velocity - e.enemy_gameobject.GetComponent<Rigidbody>().velocity;
-		return result;
+		return base.gameObject.GetComponent<Rigidbody>().velocity - e.enemy_gameobject.GetComponent<Rigidbody>().velocity;
 	}
 
 	private void CheckIsGrounded()
@@ -327,8 +326,7 @@ public class AIScript : MonoBehaviour
 		Vector3 direction = pos - m_car.transform.position;
 		direction.y = 0f;
 		direction.Normalize();
-		float result = Vector3.Dot(direction, m_car.GetComponent<Rigidbody>().velocity);
-		return result;
+		return Vector3.Dot(direction, m_car.GetComponent<Rigidbody>().velocity);
 	}
 
 	public float GetForwardSpeed()
@@ -351,7 +349,7 @@ public class AIScript : MonoBehaviour
 		}
 		else
 		{
-			result = Mathf.Lerp(0f, -1f, (0f - angleToTarget) / full_steer_strength_angle);
+			result = Mathf.Lerp(0f, -1f, -angleToTarget / full_steer_strength_angle);
 		}
 		return result;
 	}
@@ -368,7 +366,7 @@ public class AIScript : MonoBehaviour
 		}
 		else
 		{
-			result = 0f - Mathf.Lerp(0f, -1f, (0f - angleToTarget) / full_steer_strength_angle);
+			result = 0f - Mathf.Lerp(0f, -1f, -angleToTarget / full_steer_strength_angle);
 		}
 		return result;
 	}

@@ -457,8 +457,8 @@ public class ButtonControlScript : MonoBehaviour {
 		}else{
 			// Same fill rule as the other gauges: 3 of 5 nitros left gives 60% of
 			// starting_nitro_width.
-			float back_fill = (float)count / starting_nitro_count;
-			int width = Mathf.RoundToInt(starting_nitro_width * back_fill);
+			float nitro_fill = (float)count / starting_nitro_count;
+			int width = Mathf.RoundToInt(starting_nitro_width * nitro_fill);
 			nitro_count_sprite.width = width;
 		}
 	}
@@ -538,24 +538,24 @@ public class ButtonControlScript : MonoBehaviour {
 			// shaped by steering_curve with the sign restored. With a 40 degree full turn, a 20
 			// degree tilt evaluates the curve at 0.5.
 			float ang = -1f * MSP_Input.GyroAccel.GetRoll();
-			float rez;
+			float steer;
 			if(ang < 0){
-				rez = (-1f * ang) / full_turn_angle;
-				if(rez > 1){
-					rez = 1f;
+				steer = (-1f * ang) / full_turn_angle;
+				if(steer > 1){
+					steer = 1f;
 				}
-				rez = steering_curve.Evaluate(rez);
-				rez = (-1f * rez);
+				steer = steering_curve.Evaluate(steer);
+				steer = (-1f * steer);
 			}else{
-				rez = ang / full_turn_angle;
-				if(rez > 1){
-					rez = 1f;
+				steer = ang / full_turn_angle;
+				if(steer > 1){
+					steer = 1f;
 				}
-				rez = steering_curve.Evaluate(rez);
+				steer = steering_curve.Evaluate(steer);
 			}
 
-			delta_move.x = rez;
-			delta_move_abs.x = rez;
+			delta_move.x = steer;
+			delta_move_abs.x = steer;
 
 		}else{
 			// Right wins over left when both are held. Steering ramps linearly from the press

@@ -30,7 +30,7 @@ public class BypassCar : Task
    private List<Enemy> chosen_enemies = new List<Enemy>(); // all enemies in car view
    private Enemy enemy_bypassing; // car avoiding this enemy
    private float time_before_bypass_sqr = 9;
-   private float is_front_angle = 30;
+   private float front_angle = 30;
    private int collider_test_mask = 1 << 10;
    private Vector3 collider_check_st_p = new Vector3(0,0,-2);
    private Vector3 collider_check_end_p = new Vector3(0,0,2);
@@ -71,7 +71,7 @@ public class BypassCar : Task
 	  bool exist_enemies_in_view = false;
 	  foreach (Enemy enemy in ai.player_script.enemies) 
 	  {
-         if (enemy.visible && enemy.angle_to_enemy > - is_front_angle && enemy.angle_to_enemy < is_front_angle)
+         if (enemy.visible && enemy.angle_to_enemy > - front_angle && enemy.angle_to_enemy < front_angle)
 		 {
             chosen_enemies.Add(enemy);
 			exist_enemies_in_view = true;
@@ -338,7 +338,7 @@ public class BypassCar : Task
 			   // determine steer point to enemy car
 			   if (ai.LineIntersection(ai.transform.position, target_wp_pos, enemy_pos_delta_y, enemy_pos_delta_y + local_v_right, out ptOfIntersection_enemy_car))
 		       {
-				  bool flag = false;
+				  bool side_found = false;
   			      if (distance_right > 0) // possible steer
 				  {
 				     if ((ptOfIntersection_enemy_car - enemy_pos_right).sqrMagnitude < distance_right)
@@ -346,7 +346,7 @@ public class BypassCar : Task
 					   if ((ptOfIntersection_enemy_car - hit_barier_right).sqrMagnitude < distance_right)
 					   {
 				          touch_steer = true;
-			              flag = true;
+			              side_found = true;
 					      // The right-hand gap is labelled -1 and the left-hand gap 1, the
 					      // opposite of the comment above. Side comparisons depend only on these
 					      // labels staying consistent.
@@ -357,14 +357,14 @@ public class BypassCar : Task
 					   }
 				     }
 				   }
-				   if (!flag && distance_left > 0) 
+				   if (!side_found && distance_left > 0) 
 				   {
 					  if ((ptOfIntersection_enemy_car - enemy_pos_left).sqrMagnitude < distance_left)
 					  {
 					    if ((ptOfIntersection_enemy_car - hit_barier_left).sqrMagnitude < distance_left)
 					    {		
 				           touch_steer = true;
-			               flag = true;
+			               side_found = true;
 						   possible_chosen_side = 1;
 					       possible_steer_point = ptOfIntersection_enemy_car - enemy_pos_delta_y + enemy_waypoint_dir * bypass_forward_shift;
 						   if (chosen_side == 0)
@@ -372,7 +372,7 @@ public class BypassCar : Task
 					    }
 				     }
 				   }
-				   if (!flag) // car doesn't face enemy car - so go to main wp
+				   if (!side_found) // car doesn't face enemy car - so go to main wp
 				   {
 					  // 10000 works as "no candidate". If nothing beats it, touch_steer and the
 					  // steer point keep their values from the previous update.

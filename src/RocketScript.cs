@@ -9,7 +9,7 @@ using UnityEngine;
 public class RocketScript : MonoBehaviour {
 	//---------------------------------------------------
 	public float rocket_live_time = 5f;
-	private float lunch_time;
+	private float launch_time;
 	public Vector3 rocket_torque = new Vector3(-0f, 0f, 0.2f);
 	public Vector3 rocket_force_perp = new Vector3(0f, 1f, -0f);
 	public static float rocket_acceleration = 5f;
@@ -83,7 +83,7 @@ public class RocketScript : MonoBehaviour {
 		// Scaled here once per instance, so the Inspector value is in hundredths of the force
 		// actually applied; 1000 becomes 100000.
 		exp_force *= 100;
-		lunch_time = Time.time;
+		launch_time = Time.time;
 		engine_sound = gameObject.GetComponent<AudioSource>();
         StartCoroutine(WaitToDestroy());
 	}
@@ -112,7 +112,7 @@ public class RocketScript : MonoBehaviour {
 
 		// The collider stays off until now so the rocket cannot hit the car that launched it
 		// during the first activation_time seconds.
-		if(!activated && Time.time > lunch_time + activation_time)
+		if(!activated && Time.time > launch_time + activation_time)
 		{
 			activated = true;
 			rocket_collider.SetActive(true);
@@ -120,7 +120,7 @@ public class RocketScript : MonoBehaviour {
 
 		// locking player machine - heat seeking
 		if(is_guidance && car_locked == null 
-			&& Time.time > lunch_time + time_to_car_seek 
+			&& Time.time > launch_time + time_to_car_seek 
 			&& Time.time > car_lock_time)
 		{
 			car_lock_time = Time.time + car_lock_period;
@@ -128,7 +128,7 @@ public class RocketScript : MonoBehaviour {
 		}
 
 		// strzelaj jeśli w pobliżu ma car
-		if(!distance_explode_activated && Time.time > lunch_time + distance_explode_activation_time)
+		if(!distance_explode_activated && Time.time > launch_time + distance_explode_activation_time)
 		{
 			distance_explode_activated = true;
 		}
@@ -228,13 +228,13 @@ public class RocketScript : MonoBehaviour {
 	/// </summary>
 	public float GetAngleToTarget(Vector3 pos)
     {
-        Vector3 on_waypoint = pos - transform.position;
-        Vector3 car_forward = transform.forward;
+        Vector3 to_target = pos - transform.position;
+        Vector3 rocket_forward = transform.forward;
 
-        on_waypoint.y = 0f;
-        car_forward.y = 0f;
-        float angle = Vector3.Angle( on_waypoint, car_forward );
-        Vector3 cross = Vector3.Cross( car_forward, on_waypoint );
+        to_target.y = 0f;
+        rocket_forward.y = 0f;
+        float angle = Vector3.Angle( to_target, rocket_forward );
+        Vector3 cross = Vector3.Cross( rocket_forward, to_target );
 
         float dir = Vector3.Dot( cross, Vector3.up );
         if(dir < 0f) 
@@ -250,7 +250,7 @@ public class RocketScript : MonoBehaviour {
 	{
 		// The motor ignites only after rocket_start seconds; until then the rocket flies
 		// ballistically with gravity.
-		if(Time.time > lunch_time + rocket_start)
+		if(Time.time > launch_time + rocket_start)
 		{
 			if(start_launch)
 			{
@@ -277,11 +277,11 @@ public class RocketScript : MonoBehaviour {
 
 			// Damps sideways velocity along local up and right with a factor of 0.3, so thrust
 			// along forward dominates and the rocket does not slide.
-			float forward_vel = Vector3.Dot(rigidbody.velocity, transform.up);
+			float up_vel = Vector3.Dot(rigidbody.velocity, transform.up);
 			float right_vel = Vector3.Dot(rigidbody.velocity, transform.right);
 			Vector3 local_v;
 			local_v.x = right_vel;
-			local_v.y = forward_vel;
+			local_v.y = up_vel;
 			local_v.z = 0f;
 			rigidbody.AddRelativeForce(-local_v * 0.3f);
 		}

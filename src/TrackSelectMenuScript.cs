@@ -25,17 +25,16 @@ public class TrackSelectMenuScript : MonoBehaviour
         this.camera_tween_local_position.PlayForward();
         if (!this.quick_race_mode)
         {
-            ChampionshipData fieldChampionshipData = MainMenuControllerScript.championship_data;
             // Championship mode shows the track chosen by championship_data.current_race_track,
             // and the player cannot browse to another one.
-            MenuTrackScript menuTrackScript = MainMenuControllerScript.this_script.menu_championship_tracks[fieldChampionshipData.current_race_track];
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript.gameObject, menuTrackScript.gameObject.transform.position, Quaternion.identity);
-            gameObject.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);
-            gameObject.transform.parent = this.surface;
+            MenuTrackScript menuTrackScript = MainMenuControllerScript.this_script.menu_championship_tracks[MainMenuControllerScript.championship_data.current_race_track];
+            GameObject track_copy = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript.gameObject, menuTrackScript.gameObject.transform.position, Quaternion.identity);
+            track_copy.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);
+            track_copy.transform.parent = this.surface;
             // The copy is placed at the camera tween's end point plus the prefab's own world
             // position, so it appears in front of the camera once the tween finishes.
-            gameObject.transform.localPosition = this.camera_tween_position.to + menuTrackScript.transform.position;
-            this.current_menu_track = gameObject.GetComponent<MenuTrackScript>();
+            track_copy.transform.localPosition = this.camera_tween_position.to + menuTrackScript.transform.position;
+            this.current_menu_track = track_copy.GetComponent<MenuTrackScript>();
             this.track_lenght_label.text = this.current_menu_track.track_lenght.ToString() + " km";
             this.FillBestLapLabel(GameSettings.GetLapRecordForTrack(this.current_menu_track.track_id));
             this.lap_count_label.text = this.current_menu_track.lap_count.ToString();
@@ -49,14 +48,14 @@ public class TrackSelectMenuScript : MonoBehaviour
             // openings of this menu, and the race track follows it.
             this.quick_race_track_index = 0;
             MainMenuControllerScript.championship_data.current_race_track = this.quick_race_track_index;
-            MenuTrackScript menuTrackScript2 = MainMenuControllerScript.this_script.menu_quick_race_tracks[0];
-            GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript2.gameObject, menuTrackScript2.gameObject.transform.position, Quaternion.identity);
-            gameObject2.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);
-            gameObject2.transform.parent = this.surface;
-            gameObject2.transform.localPosition = this.camera_tween_position.to + menuTrackScript2.transform.position;
-            this.current_menu_track = gameObject2.GetComponent<MenuTrackScript>();
-            this.lap_count_button_label.text = menuTrackScript2.lap_count.ToString();
-            MainMenuControllerScript.championship_data.current_race_lap_count = menuTrackScript2.lap_count;
+            MenuTrackScript menuTrackScript = MainMenuControllerScript.this_script.menu_quick_race_tracks[0];
+            GameObject track_copy = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript.gameObject, menuTrackScript.gameObject.transform.position, Quaternion.identity);
+            track_copy.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);
+            track_copy.transform.parent = this.surface;
+            track_copy.transform.localPosition = this.camera_tween_position.to + menuTrackScript.transform.position;
+            this.current_menu_track = track_copy.GetComponent<MenuTrackScript>();
+            this.lap_count_button_label.text = menuTrackScript.lap_count.ToString();
+            MainMenuControllerScript.championship_data.current_race_lap_count = menuTrackScript.lap_count;
             // The opponent count is reset to 7, the top of the range that OpponentsButtonClicked
             // cycles through.
             MainMenuControllerScript.championship_data.opponents_count = 7;
@@ -89,8 +88,8 @@ public class TrackSelectMenuScript : MonoBehaviour
         }
         else
         {
-            MenuTrackScript menuTrackScript2 = MainMenuControllerScript.this_script.menu_championship_tracks[MainMenuControllerScript.championship_data.current_race_track];
-            this.title_label.text = "TRACK " + menuTrackScript2.track_id;
+            MenuTrackScript menuTrackScript = MainMenuControllerScript.this_script.menu_championship_tracks[MainMenuControllerScript.championship_data.current_race_track];
+            this.title_label.text = "TRACK " + menuTrackScript.track_id;
         }
     }
 
@@ -132,11 +131,11 @@ public class TrackSelectMenuScript : MonoBehaviour
         // under the surface.
         UnityEngine.Object.Destroy(this.current_menu_track.gameObject);
         MenuTrackScript menuTrackScript = MainMenuControllerScript.this_script.menu_quick_race_tracks[this.quick_race_track_index];
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript.gameObject, menuTrackScript.gameObject.transform.position, Quaternion.identity);
-        gameObject.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);
-        gameObject.transform.parent = this.surface;
-        gameObject.transform.localPosition = this.camera_tween_position.to + menuTrackScript.transform.position;
-        this.current_menu_track = gameObject.GetComponent<MenuTrackScript>();
+        GameObject track_copy = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript.gameObject, menuTrackScript.gameObject.transform.position, Quaternion.identity);
+        track_copy.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);
+        track_copy.transform.parent = this.surface;
+        track_copy.transform.localPosition = this.camera_tween_position.to + menuTrackScript.transform.position;
+        this.current_menu_track = track_copy.GetComponent<MenuTrackScript>();
         // Quick race reuses current_race_track to store the chosen track for the race.
         MainMenuControllerScript.championship_data.current_race_track = this.quick_race_track_index;
         this.lap_count_button_label.text = menuTrackScript.lap_count.ToString();
@@ -164,11 +163,11 @@ public class TrackSelectMenuScript : MonoBehaviour
         }
         UnityEngine.Object.Destroy(this.current_menu_track.gameObject);
         MenuTrackScript menuTrackScript = MainMenuControllerScript.this_script.menu_quick_race_tracks[this.quick_race_track_index];
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript.gameObject, menuTrackScript.gameObject.transform.position, Quaternion.identity);
-        gameObject.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);
-        gameObject.transform.parent = this.surface;
-        gameObject.transform.localPosition = this.camera_tween_position.to + menuTrackScript.transform.position;
-        this.current_menu_track = gameObject.GetComponent<MenuTrackScript>();
+        GameObject track_copy = (GameObject)UnityEngine.Object.Instantiate(menuTrackScript.gameObject, menuTrackScript.gameObject.transform.position, Quaternion.identity);
+        track_copy.transform.localScale = new Vector3(this.track_scale, this.track_scale, this.track_scale);
+        track_copy.transform.parent = this.surface;
+        track_copy.transform.localPosition = this.camera_tween_position.to + menuTrackScript.transform.position;
+        this.current_menu_track = track_copy.GetComponent<MenuTrackScript>();
         MainMenuControllerScript.championship_data.current_race_track = this.quick_race_track_index;
         this.lap_count_button_label.text = menuTrackScript.lap_count.ToString();
         MainMenuControllerScript.championship_data.current_race_lap_count = menuTrackScript.lap_count;
@@ -186,15 +185,15 @@ public class TrackSelectMenuScript : MonoBehaviour
     {
         if (best_lap_time != 1000f)
         {
-            int num = Mathf.FloorToInt(best_lap_time / 60f);
-            float num2 = best_lap_time - (float)(num * 60);
-            string text = num2.ToString("n2");
+            int minutes = Mathf.FloorToInt(best_lap_time / 60f);
+            float seconds = best_lap_time - minutes * 60;
+            string seconds_string = seconds.ToString("n2");
             // Pads a single-digit seconds value, so 65.3 s shows "1:05.30" rather than "1:5.30".
-            if (num2 < 10f)
+            if (seconds < 10f)
             {
-                text = "0" + text;
+                seconds_string = "0" + seconds_string;
             }
-            this.best_lap_label.text = num + ":" + text;
+            this.best_lap_label.text = minutes + ":" + seconds_string;
         }
         else
         {
@@ -249,7 +248,7 @@ public class TrackSelectMenuScript : MonoBehaviour
     /// </summary>
     public void LapsButtonClicked()
     {
-        if (MainMenuControllerScript.championship_data.current_race_lap_count == 15)
+        if (MainMenuControllerScript.championship_data.current_race_lap_count == GameSettings.max_lap_count_in_qr_mode)
         {
             MainMenuControllerScript.championship_data.current_race_lap_count = 2;
         }
@@ -496,18 +495,18 @@ public class TrackSelectMenuScript : MonoBehaviour
         MenuTrackScript menuTrackScript = MainMenuControllerScript.this_script.menu_quick_race_tracks[this.quick_race_track_index];
         if (menuTrackScript.is_locked)
         {
-            bool flag = false;
+            bool is_unlocked = false;
             for (int i = 0; i < GameSettings.unlocked_tracks.Count; i++)
             {
                 if (GameSettings.unlocked_tracks[i] == menuTrackScript.track_id)
                 {
-                    flag = true;
+                    is_unlocked = true;
                 }
             }
-            if (!flag)
+            if (!is_unlocked)
             {
-                UILabel component = this.lock_background.transform.Find("Label").GetComponent<UILabel>();
-                string text = string.Empty;
+                UILabel lock_label = this.lock_background.transform.Find("Label").GetComponent<UILabel>();
+                string difficulty_name = string.Empty;
                 int unlock_difficulty = menuTrackScript.unlock_difficulty;
                 // unlock_difficulty values 0, 1 and 2 map to easy, medium and hard. Any other
                 // value leaves the difficulty text empty.
@@ -517,34 +516,27 @@ public class TrackSelectMenuScript : MonoBehaviour
                     {
                         if (unlock_difficulty == 2)
                         {
-                            text = "hard";
+                            difficulty_name = "hard";
                         }
                     }
                     else
                     {
-                        text = "medium";
+                        difficulty_name = "medium";
                     }
                 }
                 else
                 {
-                    text = "easy";
+                    difficulty_name = "easy";
                 }
                 // unlock_place is zero-based: a value of 2 is shown as "3 position", and a value
                 // of 0 asks for a win.
                 if (menuTrackScript.unlock_place > 0)
                 {
-                    component.text = string.Concat(new object[]
-                    {
-                        "Finish the race in Championship mode (difficulty: ",
-                        text,
-                        ") on this race track at least on ",
-                        menuTrackScript.unlock_place + 1,
-                        " position to unlock it"
-                    });
+                    lock_label.text = "Finish the race in Championship mode (difficulty: " + difficulty_name + ") on this race track at least on " + (menuTrackScript.unlock_place + 1) + " position to unlock it";
                 }
                 else
                 {
-                    component.text = "Win the race in Championship mode (difficulty: " + text + ") on this race track to unlock it";
+                    lock_label.text = "Win the race in Championship mode (difficulty: " + difficulty_name + ") on this race track to unlock it";
                 }
                 this.race_button.isEnabled = false;
                 this.lock_background.SetActive(true);
