@@ -119,11 +119,11 @@ public class ActiveArmorScript : MonoBehaviour
 		// Charge spent is damage/1000, and only (1 - efficiency) of the hit passes through.
 		// Example: power 0.3, hit 500, efficiency 0.99: spend 0.5, pass 5, the 0.2 overdraw adds
 		// back 200, so 205 passes and power ends at 0.
-		float t2 = damage / 1000f;
+		float power_spent = damage / 1000f;
 		damage *= 1f - shield_efficiency;
         // Power before this hit sets the glow strength in FixedUpdate.
         shield_start_show_power = shield_power;
-        shield_power = shield_power - t2;
+        shield_power = shield_power - power_spent;
         if (shield_power < 0)
         {
             damage += -shield_power * 1000;

@@ -229,8 +229,8 @@ public class MainMenuNavigationScript : MonoBehaviour
         // finished; index 2 means three races.
         points_table_script.Create (MainMenuControllerScript.championship_data.current_race_track_finished + 1);
         points_table_script.gameObject.SetActive (true);
-        TweenScale popup_quick_race_tween_scale = points_table_script.gameObject.GetComponent<TweenScale> () as TweenScale;
-        popup_quick_race_tween_scale.PlayForward ();
+        TweenScale points_table_tween_scale = points_table_script.gameObject.GetComponent<TweenScale> ();
+        points_table_tween_scale.PlayForward ();
     }
 }
 

@@ -22,8 +22,8 @@ public class PauseMenuScript : MonoBehaviour {
 
 		// Resuming hands the escape key back to the in-race pause button, so escape pauses again
 		// instead of acting on the hidden menu.
-		UIButton quit_button = GameObject.FindWithTag("main_ui_root").transform.Find("Pause button").GetComponent<UIButton>();
-		EscapeHandler.SetStageEscapeButton(quit_button);
+		UIButton pause_button = GameObject.FindWithTag("main_ui_root").transform.Find("Pause button").GetComponent<UIButton>();
+		EscapeHandler.SetStageEscapeButton(pause_button);
 	}
 
 	public void GoToMenuButtonClicked() {

@@ -11,7 +11,7 @@ public class RaceResultsTableScript : MonoBehaviour {
 	public UILabel title;
 	public UILabel difficulty_label;
 	public UIButton button_for_escape;
-	private int current_race_index;
+	private int current_track_id;
 
 	private List<GameObject> rows = new List<GameObject>();
 
@@ -82,7 +82,7 @@ public class RaceResultsTableScript : MonoBehaviour {
 
 		title.text = "Race results for track "+track.track_id;
 		// Stored for the share message, which formats this track id into its text.
-		current_race_index = track.track_id;
+		current_track_id = track.track_id;
 
 	}
 
@@ -136,7 +136,7 @@ public class RaceResultsTableScript : MonoBehaviour {
 		transform.Find("Button ok").gameObject.SetActive(true);
 		transform.Find("Button share").gameObject.SetActive(true); 
 
-		string share_txt = string.Format(GameSettings.share_msg_race_finish_table, current_race_index);
+		string share_txt = string.Format(GameSettings.share_msg_race_finish_table, current_track_id);
 		AndroidSocialGate.StartShareIntent(GameSettings.share_tite_race_finish_table, share_txt, tex, string.Empty);
 		// The intent has taken the image, so the texture is released.
 		Destroy(tex);

@@ -37,7 +37,7 @@ public class RememberOnCenterScript : MonoBehaviour{
 		Vector3 panelCenter = (corners[2] + corners[0]) * 0.5f;
 		Vector3 pickingPoint = panelCenter;
 		// Squared distances are enough to compare which child is nearest.
-		float maxMagnitude = float.MaxValue;
+		float closest_sqr_dist = float.MaxValue;
 		Transform closest = null;
 		int closest_number = 0;
 		
@@ -46,10 +46,10 @@ public class RememberOnCenterScript : MonoBehaviour{
 			Transform child = mTrans.GetChild(i);
 			if (child.gameObject.activeInHierarchy == false) continue;
 			
-			float mag = Vector3.SqrMagnitude(child.position - pickingPoint);
-			if (mag < maxMagnitude)
+			float sqr_dist = Vector3.SqrMagnitude(child.position - pickingPoint);
+			if (sqr_dist < closest_sqr_dist)
 			{
-				maxMagnitude = mag;
+				closest_sqr_dist = sqr_dist;
 				closest = child;
 				closest_number = i;
 			}

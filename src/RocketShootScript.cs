@@ -45,20 +45,20 @@ public class RocketShootScript : MonoBehaviour {
 			{
 				if(store.has_rocket_luncher)
 				{
-					MeshRenderer mesh = fake_rocket.GetComponent<MeshRenderer>();
-					Material[] m = mesh.materials;
-					m[0] = fake_rocket_material;
-					mesh.materials = m;
+					MeshRenderer mesh_renderer = fake_rocket.GetComponent<MeshRenderer>();
+					Material[] materials = mesh_renderer.materials;
+					materials[0] = fake_rocket_material;
+					mesh_renderer.materials = materials;
 
 					rocket_luncher_renderer.materials[0].SetTexture(0, rocket_luncher_texture);
 				}
 
 				if(store.has_guidance_rocket_luncher)
 				{
-					MeshRenderer mesh = fake_rocket.GetComponent<MeshRenderer>();
-					Material[] m = mesh.materials;
-					m[0] = fake_guidance_rocket_material;
-					mesh.materials = m;
+					MeshRenderer mesh_renderer = fake_rocket.GetComponent<MeshRenderer>();
+					Material[] materials = mesh_renderer.materials;
+					materials[0] = fake_guidance_rocket_material;
+					mesh_renderer.materials = materials;
 
 					rocket_luncher_renderer.materials[0].SetTexture(0, guidance_rocket_luncher_texture);
 				}

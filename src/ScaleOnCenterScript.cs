@@ -36,7 +36,7 @@ public class ScaleOnCenterScript : MonoBehaviour
 		Vector3 panelCenter = (corners[2] + corners[0]) * 0.5f;
 		Vector3 pickingPoint = panelCenter;
 		
-		float closest = float.MaxValue;
+		float closest_sqr_dist = float.MaxValue;
 		Transform centeredTransform = null;
 		int centeredTransformIndex = 0;
 		for (int i = 0, imax = myTransform.childCount; i < imax; ++i)
@@ -47,9 +47,9 @@ public class ScaleOnCenterScript : MonoBehaviour
 
 			float sqrDist = Vector3.SqrMagnitude(t.position - pickingPoint);
 			
-			if (sqrDist < closest)
+			if (sqrDist < closest_sqr_dist)
 			{
-				closest = sqrDist;
+				closest_sqr_dist = sqrDist;
 				centeredTransform = t;
 				centeredTransformIndex = i;
 			}

@@ -8,10 +8,10 @@ public class UpdateDecalShadowScript : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        Vector3 localPosition = this.projektor.position;
-        localPosition.x = this.car.position.x;
-        localPosition.z = this.car.position.z;
-        this.projektor.position = localPosition;
+        Vector3 position = this.projektor.position;
+        position.x = this.car.position.x;
+        position.z = this.car.position.z;
+        this.projektor.position = position;
         Vector3 eulerAngles = this.projektor.rotation.eulerAngles;
         eulerAngles.y = this.car.rotation.eulerAngles.y;
         Quaternion rotation = this.projektor.rotation;
