@@ -291,12 +291,12 @@ public class MainMenuControllerScript : MonoBehaviour
 
         // The difficulty is matched on the centred label's text. Any other text leaves difficulty
         // at the value the constructor gave it.
-        string difficulty_in_assets = difficulty_selected.current_closest.gameObject.GetComponent<UILabel>().text;
-        if (difficulty_in_assets == "EASY")
+        string difficulty_text = difficulty_selected.current_closest.gameObject.GetComponent<UILabel>().text;
+        if (difficulty_text == "EASY")
             championship_data.difficulty = 0;
-        if (difficulty_in_assets == "MEDIUM")
+        if (difficulty_text == "MEDIUM")
             championship_data.difficulty = 1;
-        if (difficulty_in_assets == "HARD")
+        if (difficulty_text == "HARD")
             championship_data.difficulty = 2;
         // Opponents are generated once per championship and saved with it, so their purchases
         // carry over between races.
@@ -367,8 +367,8 @@ public class MainMenuControllerScript : MonoBehaviour
         pos3D.z = 0;
 
         pos3D = sp.transform.TransformPoint (pos3D);
-        Camera gameCamera = GameObject.FindGameObjectWithTag ("ui_camera").GetComponent<Camera> ();
-        Vector3 pos2D = gameCamera.WorldToScreenPoint (pos3D);
+        Camera ui_camera = GameObject.FindGameObjectWithTag ("ui_camera").GetComponent<Camera> ();
+        Vector3 pos2D = ui_camera.WorldToScreenPoint (pos3D);
 
         rect.x = pos2D.x;
         rect.y = pos2D.y;
@@ -378,8 +378,8 @@ public class MainMenuControllerScript : MonoBehaviour
         pos3D.z = 0;
         
         pos3D = sp.transform.TransformPoint (pos3D);
-        gameCamera = GameObject.FindGameObjectWithTag ("ui_camera").GetComponent<Camera> ();
-        pos2D = gameCamera.WorldToScreenPoint (pos3D);
+        ui_camera = GameObject.FindGameObjectWithTag ("ui_camera").GetComponent<Camera> ();
+        pos2D = ui_camera.WorldToScreenPoint (pos3D);
         
         rect.width = pos2D.x - rect.x;
         rect.height = pos2D.y - rect.y;

@@ -814,12 +814,12 @@ public class Opponent
                     {
                         // The bought level is read back by reflection. So target_method must match
                         // an int property name exactly and be an index into upgrades_cost.
-                        int c1 = (int)this.GetType().GetProperty(script.item_name).GetValue(this, null);
-                        factor.current_upgrade_index = c1;
+                        int current_level = (int)this.GetType().GetProperty(script.item_name).GetValue(this, null);
+                        factor.current_upgrade_index = current_level;
                         factor.max_upgrade_index = script.max_upgrade_stages;
                         if (factor.current_upgrade_index <= (factor.max_upgrade_index - 1))
                         {
-                            cost = script.upgrades_cost[c1];
+                            cost = script.upgrades_cost[current_level];
                         }
                     }
                     if (script.is_equipment)
@@ -846,8 +846,8 @@ public class Opponent
             {
                 // Equipment is bought once only. The target property must be a bool with this
                 // exact name.
-                bool testest = (bool)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
-                if (testest)
+                bool already_owned = (bool)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
+                if (already_owned)
                 {
                     Weight_factor.factors.RemoveAt(r);
                     continue;
@@ -857,32 +857,32 @@ public class Opponent
                 // rules this item out.
                 if (factor.blocked_by_equipment[0] != null)
                 {
-                    bool bbe = (bool)this.GetType().GetProperty(factor.blocked_by_equipment[0]).GetValue(this, null);
-                    if (bbe)
+                    bool blocker_owned = (bool)this.GetType().GetProperty(factor.blocked_by_equipment[0]).GetValue(this, null);
+                    if (blocker_owned)
                     {
                         blocked_by_other_equipment = true;
                     }
                 }
                 if (factor.blocked_by_equipment[1] != null)
                 {
-                    bool bbe = (bool)this.GetType().GetProperty(factor.blocked_by_equipment[1]).GetValue(this, null);
-                    if (bbe)
+                    bool blocker_owned = (bool)this.GetType().GetProperty(factor.blocked_by_equipment[1]).GetValue(this, null);
+                    if (blocker_owned)
                     {
                         blocked_by_other_equipment = true;
                     }
                 }
                 if (factor.blocked_by_equipment[2] != null)
                 {
-                    bool bbe = (bool)this.GetType().GetProperty(factor.blocked_by_equipment[2]).GetValue(this, null);
-                    if (bbe)
+                    bool blocker_owned = (bool)this.GetType().GetProperty(factor.blocked_by_equipment[2]).GetValue(this, null);
+                    if (blocker_owned)
                     {
                         blocked_by_other_equipment = true;
                     }
                 }
                 if (factor.blocked_by_equipment[3] != null)
                 {
-                    bool bbe = (bool)this.GetType().GetProperty(factor.blocked_by_equipment[3]).GetValue(this, null);
-                    if (bbe)
+                    bool blocker_owned = (bool)this.GetType().GetProperty(factor.blocked_by_equipment[3]).GetValue(this, null);
+                    if (blocker_owned)
                     {
                         blocked_by_other_equipment = true;
                     }
@@ -895,7 +895,7 @@ public class Opponent
             }
             if (factor.is_upgrade)
             {
-                int comparer = (int)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
+                int current_level = (int)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
                 // Drops upgrades that are already at max_upgrade_stages.
                 if (factor.current_upgrade_index > (factor.max_upgrade_index - 1))
                 {
@@ -912,8 +912,8 @@ public class Opponent
                     Weight_factor.factors.RemoveAt(r);
                     continue;
                 }
-                int comparer = (int)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
-                if (comparer >= factor.max_ammo_count)
+                int stock = (int)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
+                if (stock >= factor.max_ammo_count)
                 {
                     Weight_factor.factors.RemoveAt(r);
                     continue;
@@ -922,8 +922,8 @@ public class Opponent
                 // at least one nitro upgrade before any can be bought.
                 if (factor.target_method != "Nitros")
                 {
-                    bool exist = (bool)this.GetType().GetProperty(factor.equipment_for_ammo_method).GetValue(this, null);
-                    if (exist == false)
+                    bool has_equipment = (bool)this.GetType().GetProperty(factor.equipment_for_ammo_method).GetValue(this, null);
+                    if (has_equipment == false)
                     {
                         Weight_factor.factors.RemoveAt(r);
                         continue;
@@ -931,8 +931,8 @@ public class Opponent
                 }
                 else
                 {
-                    int nitros = (int)this.GetType().GetProperty(factor.equipment_for_ammo_method).GetValue(this, null);
-                    if (nitros == 0)
+                    int nitro_upgrades = (int)this.GetType().GetProperty(factor.equipment_for_ammo_method).GetValue(this, null);
+                    if (nitro_upgrades == 0)
                     {
                         Weight_factor.factors.RemoveAt(r);
                         continue;
@@ -959,10 +959,10 @@ public class Opponent
             }
             if (factor.is_ammo)
             {
-                int comparer = (int)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
+                int stock = (int)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
                 // An empty stock uses f_no_ammo, 1000 in every style. This makes the first refill
                 // of fitted equipment almost certain to win the draw.
-                if (comparer == 0)
+                if (stock == 0)
                 {
                     factor.temp_high_v = factor.f_no_ammo;
                 }
@@ -975,8 +975,8 @@ public class Opponent
                 // unlikely to be picked.
                 if (factor.target_method != "Nitros")
                 {
-                    bool exist = (bool)this.GetType().GetProperty(factor.equipment_for_ammo_installed_method).GetValue(this, null);
-                    if (exist == false)
+                    bool is_installed = (bool)this.GetType().GetProperty(factor.equipment_for_ammo_installed_method).GetValue(this, null);
+                    if (is_installed == false)
                     {
                         factor.temp_high_v = factor.f * factor.f_not_installed_ratio;
                     }
@@ -1014,8 +1014,8 @@ public class Opponent
                             new_count = factor.one_time_buy_count;
                         }
                         Cash -= new_count * factor.cost;
-                        int comparer = (int)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
-                        this.GetType().GetProperty(factor.target_method).SetValue(this, comparer + new_count, null);
+                        int stock = (int)this.GetType().GetProperty(factor.target_method).GetValue(this, null);
+                        this.GetType().GetProperty(factor.target_method).SetValue(this, stock + new_count, null);
                     }
                     if (factor.is_equipment)
                     {

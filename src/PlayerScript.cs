@@ -32,7 +32,7 @@ public class PlayerScript : MonoBehaviour {
    private float arbiter_wp_time;
    [HideInInspector] public bool arbiter_allow_drive;
    [HideInInspector] public bool arbiter_race_finished;
-   private float localize_max_wp_dist = 70 * 70;
+   private float localize_max_wp_dist_sqr = 70 * 70;
    private float last_localize_time;
    public float localize_period_time = 1;
    private CarControl m_car;
@@ -180,7 +180,7 @@ public class PlayerScript : MonoBehaviour {
             }
          }
          else {
-            SerCarPaintColor();
+            SetCarPaintColor();
          }
          if (is_human) {
             WeaponsStoreScript w_s = weapons_store_script;
@@ -285,7 +285,7 @@ public class PlayerScript : MonoBehaviour {
       }
    }
    
-   private void SerCarPaintColor () {
+   private void SetCarPaintColor () {
       Material m = car_mesh_renderer.materials[0];
       for (int i = 0; i < MainMenuControllerScript.this_script.car_textures.Length; ++i) {
          if (championship_opponent.Car_color == MainMenuControllerScript.this_script.car_textures[i].name) {
@@ -430,8 +430,7 @@ public class PlayerScript : MonoBehaviour {
       Vector3 n_v = pos - transform.position;
       n_v.y = 0;
       n_v.Normalize();
-      float appV = Vector3.Dot(n_v, rigidbody.velocity);
-      return appV;
+      return Vector3.Dot(n_v, rigidbody.velocity);
    }
    
    public bool debug_drive;
@@ -587,13 +586,13 @@ public class PlayerScript : MonoBehaviour {
       }
       
       foreach (TrackWaypoint w in track_data.waypoints) {
-         Vector3 v_asd;
-         v_asd.y = 0;
-         v_asd.x = transform.position.x - w.position.x;
-         v_asd.z = transform.position.z - w.position.z;
+         Vector3 flat_offset;
+         flat_offset.y = 0;
+         flat_offset.x = transform.position.x - w.position.x;
+         flat_offset.z = transform.position.z - w.position.z;
          // Only the horizontal distance is used for this cut-off. The ranking below uses full 3D
          // distance.
-         if (v_asd.sqrMagnitude > localize_max_wp_dist) continue;
+         if (flat_offset.sqrMagnitude > localize_max_wp_dist_sqr) continue;
          
          float dist = (transform.position - w.position).sqrMagnitude;
          if (dist < best_dist) {
