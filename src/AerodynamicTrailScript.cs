@@ -109,17 +109,17 @@ public class AerodynamicTrailScript : MonoBehaviour
 			
 			Vector3 center_point = transform.position + rigidbody.velocity.normalized*-dist_from_center_back;
 			
-			Vector3 pos1 = center_point - cross*dist_form_center_l_r;
+			Vector3 r_pos = center_point - cross*dist_form_center_l_r;
 			
-			Vector3 pos2 = center_point + cross*dist_form_center_l_r;
+			Vector3 l_pos = center_point + cross*dist_form_center_l_r;
 			
-			pos1.y = pos1.y + 0.5f;
+			r_pos.y = r_pos.y + 0.5f;
 			
-			pos2.y = pos2.y + 0.5f;
+			l_pos.y = l_pos.y + 0.5f;
 			
-			l_points[current_row] = pos2;
+			l_points[current_row] = l_pos;
 			
-			r_points[current_row] = pos1;
+			r_points[current_row] = r_pos;
 			
 			current_row++;
 			
@@ -248,15 +248,15 @@ public class AerodynamicTrailScript : MonoBehaviour
 						
 						Vector3 enemy_cross = Vector3.Cross(enemy.enemy_gameobject.rigidbody.velocity, Vector3.up).normalized;
 						
-						Vector3 pos1 = enemy_center_point + enemy_cross*dist_form_center_l_r;
+						Vector3 enemy_l_pos = enemy_center_point + enemy_cross*dist_form_center_l_r;
 						
-						pos1.y = pos1.y + 0.5f;
+						enemy_l_pos.y = enemy_l_pos.y + 0.5f;
 						
-						Vector3 pos2 = enemy_center_point - enemy_cross*dist_form_center_l_r;
+						Vector3 enemy_r_pos = enemy_center_point - enemy_cross*dist_form_center_l_r;
 						
-						pos2.y = pos2.y + 0.5f;
+						enemy_r_pos.y = enemy_r_pos.y + 0.5f;
 
-						float enemy_l_point_dist = (pos1-transform.position).sqrMagnitude;
+						float enemy_l_point_dist = (enemy_l_pos-transform.position).sqrMagnitude;
 						
 						// The opponent's current left point is nearer than the stored points. The
 						// segment then runs from the nearest stored pair to the opponent's present
@@ -278,8 +278,8 @@ public class AerodynamicTrailScript : MonoBehaviour
 						
 						if (i_am_closest == true)
 						{
-							ultimate_point_l = pos1;
-							ultimate_point_r = pos2;
+							ultimate_point_l = enemy_l_pos;
+							ultimate_point_r = enemy_r_pos;
 						}
 						else
 						{

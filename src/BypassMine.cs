@@ -139,7 +139,7 @@ public class BypassMine : Task
 	  else
 	     target_wp_pos = ai.player_script.Current_wp.position;
 	  Vector3 steer_point = Vector3.zero;
-	  bool flag = false;
+	  bool steer_point_found = false;
 	  // The space values are compared against squared distances, so they act as squared lengths.
 	  if (ai.LineIntersection(ai.transform.position, target_wp_pos, choosen_mine.transform.position, choosen_mine.left_hit, out ptOfIntersection))
       {
@@ -149,27 +149,27 @@ public class BypassMine : Task
 			{
 				if ((ptOfIntersection - choosen_mine.left_hit).sqrMagnitude < space_left)
 				{
-			      flag = true;
+			      steer_point_found = true;
 				  steer_point = ptOfIntersection;
 				  if (chosen_side == 0)
 					  chosen_side = -1;
 				}
 			}
 		}
-		if (!flag && space_right > 0) 
+		if (!steer_point_found && space_right > 0) 
 		{
 		    if ((ptOfIntersection - choosen_mine.vect_pos_r).sqrMagnitude < space_right)
 			{
 				if ((ptOfIntersection - choosen_mine.right_hit).sqrMagnitude < space_right)
 				{			  
-			      flag = true;
+			      steer_point_found = true;
 				  steer_point = ptOfIntersection;
 				  if (chosen_side == 0)
 					  chosen_side = 1;
 				}
 			}
 		}
-		if (!flag) // car doesn't face the mine - so go to the nearest free point
+		if (!steer_point_found) // car doesn't face the mine - so go to the nearest free point
 		{
 			float min_dist_sqr = 10000.0f;
 			float atemp_dist_sqr;
@@ -213,12 +213,12 @@ public class BypassMine : Task
 				 }
 			 }
 			 steer_point = possible_steer_point;
-			 flag = min_dist_sqr < 10000.0f;
+			 steer_point_found = min_dist_sqr < 10000.0f;
 		}
 	  }
-	  if (flag)
+	  if (steer_point_found)
 	     this.steer_point = steer_point;
-	  return flag;
+	  return steer_point_found;
    }
    
    public override bool CheckDeactivation()
@@ -274,15 +274,15 @@ public class BypassMine : Task
      Vector3 v3 = v2;
      v1.y = 0;
      v3.y = 0;
-     float dot = Vector3.Angle(v1, v3);
+     float angle = Vector3.Angle(v1, v3);
 	 Vector3 cross = Vector3.Cross(v3, v1);
 	 float dot_up = Vector3.Dot(cross, Vector3.up);
      if (dot_up < 0)
-	    dot = -dot;
+	    angle = -angle;
      else if (dot_up > 0)
-        dot = dot;
+        angle = angle;
      else
-        dot = 0;
-     return dot;
+        angle = 0;
+     return angle;
    }
 }

@@ -364,13 +364,13 @@ public class DropMine : Task {
 	/// Same as the one-argument form, but measured from v2 instead of the car's forward.
 	/// </summary>
 	private float GetAngleToVector(Vector3 v1, Vector3 v2){
-		Vector3 car_forward = v2;
+		Vector3 from_vector = v2;
 		v1.y = 0.0f;
-		car_forward.y = 0.0f;
+		from_vector.y = 0.0f;
 		
-		float angleTo = Vector3.Angle(v1, car_forward);
+		float angleTo = Vector3.Angle(v1, from_vector);
 		
-		Vector3 angleToVect = Vector3.Cross(car_forward, v1);
+		Vector3 angleToVect = Vector3.Cross(from_vector, v1);
 		float directionReturn = Vector3.Dot(angleToVect, Vector3.up);
 		
 		if (directionReturn < 0.0f) {

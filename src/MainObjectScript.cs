@@ -105,14 +105,12 @@ public class MainObjectScript : MonoBehaviour {
 			ArbiterScript.arbiter_script.CreatePlayerOrderedList();	
 			return;
 		}
-		ChampionshipData data = MainMenuControllerScript.championship_data;
 		// Only logs; with fewer than 8 start points PlacePlayers throws once a grid index passes
 		// the array end.
 		if (players_start_positions.Length < 8)
 		{
 			Debug.LogError("Nie ustawiono 8 pozycji startowych");
 		}
-		// The data local above is unused; PlacePlayers reads the championship data directly.
 		PlacePlayers();
 	}
 	////////////////////////////////////////////////////////		

@@ -243,22 +243,22 @@ public class MineDropScript : MonoBehaviour {
 		{
 		if (store.has_mine_ejector == true)
 		{
-		GameObject drop_obj_1 = (GameObject)Instantiate (mine_prefab, test_hit.point, transform.rotation);
-		MineScript mine_script = drop_obj_1.GetComponent<MineScript>();
+		GameObject mine_obj = (GameObject)Instantiate (mine_prefab, test_hit.point, transform.rotation);
+		MineScript mine_script = mine_obj.GetComponent<MineScript>();
 		mine_script.current_wp = p_script.Current_wp;
 		mine_script.parent_player_script = p_script;
 		}	
 		if (store.has_timer_mine_ejector == true)
 		{
-		GameObject drop_obj_2 = (GameObject)Instantiate (timer_mine_prefab, test_hit.point, transform.rotation);
-		MineScript mine_timer_script = drop_obj_2.GetComponent<MineScript>();
+		GameObject timer_mine_obj = (GameObject)Instantiate (timer_mine_prefab, test_hit.point, transform.rotation);
+		MineScript mine_timer_script = timer_mine_obj.GetComponent<MineScript>();
 		mine_timer_script.current_wp = p_script.Current_wp;
 		mine_timer_script.parent_player_script = p_script;
 		}	
 		if (store.has_enhanced_mine_ejector == true)
 		{
-		GameObject drop_obj_3 = (GameObject)Instantiate (enhanced_mine_prefab, test_hit.point, transform.rotation);
-		MineScript mine_enhanced_script = drop_obj_3.GetComponent<MineScript>();
+		GameObject enhanced_mine_obj = (GameObject)Instantiate (enhanced_mine_prefab, test_hit.point, transform.rotation);
+		MineScript mine_enhanced_script = enhanced_mine_obj.GetComponent<MineScript>();
 		mine_enhanced_script.current_wp = p_script.Current_wp;
 		mine_enhanced_script.parent_player_script = p_script;
 		}	

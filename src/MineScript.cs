@@ -194,45 +194,43 @@ public class MineScript : MonoBehaviour {
 	{
 		float min_sqr_dist = (transform.position - car_next_wp.prev_waypoint.position).sqrMagnitude;
 		float test_sqr_dist;
-		TrackWaypoint try_choose = car_next_wp.prev_waypoint;
+		TrackWaypoint nearest_wp = car_next_wp.prev_waypoint;
 		test_sqr_dist = (transform.position - car_next_wp.position).sqrMagnitude;
 		if (test_sqr_dist < min_sqr_dist)
 		{
 			min_sqr_dist = test_sqr_dist;
-			try_choose = car_next_wp;
+			nearest_wp = car_next_wp;
 		}
 		test_sqr_dist = (transform.position - car_next_wp.next_waypoint.position).sqrMagnitude;
 		if (test_sqr_dist < min_sqr_dist)
 		{
 			min_sqr_dist = test_sqr_dist;
-			try_choose = car_next_wp.next_waypoint;
+			nearest_wp = car_next_wp.next_waypoint;
 		}
-		Vector3 main_direction = try_choose.position - try_choose.prev_waypoint.position;
+		Vector3 main_direction = nearest_wp.position - nearest_wp.prev_waypoint.position;
 		float main_magn = main_direction.sqrMagnitude;
 		main_direction.Normalize();
-		Vector3 projected = try_choose.prev_waypoint.position + Vector3.Project(transform.position - try_choose.prev_waypoint.position, main_direction); 
+		Vector3 projected = nearest_wp.prev_waypoint.position + Vector3.Project(transform.position - nearest_wp.prev_waypoint.position, main_direction); 
 		// Example: with the projection halfway along the segment, each factor is 1 - 0.25 = 0.75,
 		// because the factors use squared fractions.
-		float front_factor = 1.0f  - (projected - try_choose.prev_waypoint.position ).sqrMagnitude / main_magn;
-		float back_factor = 1.0f - (try_choose.position - projected).sqrMagnitude / main_magn;
-		Vector3 final_tangent = try_choose.prev_waypoint.tangential_v * front_factor + try_choose.tangential_v * back_factor;
+		float front_factor = 1.0f  - (projected - nearest_wp.prev_waypoint.position ).sqrMagnitude / main_magn;
+		float back_factor = 1.0f - (nearest_wp.position - projected).sqrMagnitude / main_magn;
+		Vector3 final_tangent = nearest_wp.prev_waypoint.tangential_v * front_factor + nearest_wp.tangential_v * back_factor;
 		final_tangent.Normalize();
-		Vector3 right_vertor = Vector3.Cross(final_tangent, Vector3.up).normalized;
-		Vector3 left_vertor = Vector3.Cross(final_tangent, Vector3.down).normalized; 
-		Vector3 car_rear_position = transform.position + Vector3.up * 1.0f;
+		Vector3 left_vector = Vector3.Cross(final_tangent, Vector3.up).normalized;
+		Vector3 right_vector = Vector3.Cross(final_tangent, Vector3.down).normalized; 
+		Vector3 cast_origin = transform.position + Vector3.up * 1.0f;
 		// 500 means no side hit; -1 means the hit is closer than space_required. Other values are
 		// squared distances.
 		space_left = 500.0f;
 		space_right = 500.0f;
-		// The names are crossed: vect_pos_l is offset along right_vertor and casts right, so
-		// space_left measures that side.
-		vect_pos_l = car_rear_position + right_vertor * bypass_distance;
-		vect_pos_r = car_rear_position + left_vertor * bypass_distance;
+		vect_pos_l = cast_origin + left_vector * bypass_distance;
+		vect_pos_r = cast_origin + right_vector * bypass_distance;
 		RaycastHit vector_hit;
-		if (Physics.Raycast(vect_pos_l, right_vertor, out vector_hit, 500.0f, track_test_mask))
+		if (Physics.Raycast(vect_pos_l, left_vector, out vector_hit, 500.0f, track_test_mask))
 		{	
-			left_hit = vector_hit.point + left_vertor * space_required;
-			if ((vect_pos_l -  vector_hit.point).sqrMagnitude < (left_vertor * space_required).sqrMagnitude)
+			left_hit = vector_hit.point + right_vector * space_required;
+			if ((vect_pos_l -  vector_hit.point).sqrMagnitude < (right_vector * space_required).sqrMagnitude)
 			{
 				space_left = -1.0f;
 			}
@@ -241,10 +239,10 @@ public class MineScript : MonoBehaviour {
 				space_left = (vect_pos_l -  left_hit).sqrMagnitude;	
 			}
 		}
-		if (Physics.Raycast(vect_pos_r, left_vertor, out vector_hit, 500.0f, track_test_mask))
+		if (Physics.Raycast(vect_pos_r, right_vector, out vector_hit, 500.0f, track_test_mask))
 		{
-			right_hit = vector_hit.point + right_vertor * space_required;	
-			if ((vect_pos_r -  vector_hit.point).sqrMagnitude < (right_vertor * space_required).sqrMagnitude)
+			right_hit = vector_hit.point + left_vector * space_required;	
+			if ((vect_pos_r -  vector_hit.point).sqrMagnitude < (left_vector * space_required).sqrMagnitude)
 			{
 				space_right = -1.0f;
 			}
@@ -257,18 +255,18 @@ public class MineScript : MonoBehaviour {
 	////////////////////////////////////////////////////////	
 	public void CalculateDistDoTrackSidesFromCarDirection(Vector3 direction)
 	{
-		Vector3 right_vertor = Vector3.Cross(direction, Vector3.up).normalized;
-		Vector3 left_vertor = Vector3.Cross(direction, Vector3.down).normalized; 
-		Vector3 car_rear_position = transform.position + Vector3.up * 1.0f;
+		Vector3 left_vector = Vector3.Cross(direction, Vector3.up).normalized;
+		Vector3 right_vector = Vector3.Cross(direction, Vector3.down).normalized; 
+		Vector3 cast_origin = transform.position + Vector3.up * 1.0f;
 		space_left = 500.0f;
 		space_right = 500.0f;
-		vect_pos_l = car_rear_position + right_vertor * bypass_distance;
-		vect_pos_r = car_rear_position + left_vertor * bypass_distance;
+		vect_pos_l = cast_origin + left_vector * bypass_distance;
+		vect_pos_r = cast_origin + right_vector * bypass_distance;
 		RaycastHit vector_hit;
-		if (Physics.Raycast(vect_pos_l, right_vertor, out vector_hit, 500.0f, track_test_mask))
+		if (Physics.Raycast(vect_pos_l, left_vector, out vector_hit, 500.0f, track_test_mask))
 		{	
-			left_hit = vector_hit.point + left_vertor * space_required;
-			if ((vect_pos_l -  vector_hit.point).sqrMagnitude < (left_vertor * space_required).sqrMagnitude)
+			left_hit = vector_hit.point + right_vector * space_required;
+			if ((vect_pos_l -  vector_hit.point).sqrMagnitude < (right_vector * space_required).sqrMagnitude)
 			{
 				space_left = -1.0f;
 			}
@@ -277,10 +275,10 @@ public class MineScript : MonoBehaviour {
 				space_left = (vect_pos_l -  left_hit).sqrMagnitude;	
 			}
 		}
-		if (Physics.Raycast(vect_pos_r, left_vertor, out vector_hit, 500.0f, track_test_mask))
+		if (Physics.Raycast(vect_pos_r, right_vector, out vector_hit, 500.0f, track_test_mask))
 		{
-			right_hit = vector_hit.point + right_vertor * space_required;	
-			if ((vect_pos_r -  vector_hit.point).sqrMagnitude < (right_vertor * space_required).sqrMagnitude)
+			right_hit = vector_hit.point + left_vector * space_required;	
+			if ((vect_pos_r -  vector_hit.point).sqrMagnitude < (left_vector * space_required).sqrMagnitude)
 			{
 				space_right = -1.0f;
 			}
